@@ -1,0 +1,11 @@
+using System;
+
+namespace ELRARIO.Exceptions
+{
+    internal class ELRARIOException : Exception
+    {
+        internal ELRARIOException(string message) : base(message)
+        {
+        }
+    }
+}

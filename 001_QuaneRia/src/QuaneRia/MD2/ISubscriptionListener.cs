@@ -1,0 +1,7 @@
+namespace QuaneRia.MD2
+{
+	internal interface ISubscriptionListener
+	{
+		IServiceListener NewService(Service service);
+	}
+}
