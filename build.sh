@@ -4,6 +4,9 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# The stand-in for the native QuaneRiaAPI library, beside the assemblies that load it.
+mkdir -p out
+g++ -std=c++17 -O2 -Wall -shared -fPIC -pthread -o out/libQuaneRiaAPI.so stubs/QuaneRiaAPI/*.cpp
 for project in tests/*/*.csproj; do
   dotnet build "$project" -nologo -v q -clp:NoSummary
 done
@@ -13,7 +16,11 @@ runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net48/xunit.console.e
 run=(mono "$runner")
 if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then run=(xvfb-run -a "${run[@]}"); fi
 status=0
-"${run[@]}" out/*.Tests.dll -noshadow | tee out/test.log || status=$?
+: > out/test.log
+# One runner process per test assembly: Mono is unsteady with several AppDomains in one process.
+for tests in out/*.Tests.dll; do
+  "${run[@]}" "$tests" -noshadow -appdomains denied | tee -a out/test.log || status=$?
+done
 # The runner's summary as one plain line: N passed, N failed
 awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9 }
      END { printf "tests: %d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' out/test.log

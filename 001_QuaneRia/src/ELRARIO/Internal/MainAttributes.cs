@@ -244,11 +244,11 @@ namespace ELRARIO.Internal
         #endregion
 
         /// <summary>
-        /// Any lock type other than NATIVE gets a ManagedMonitor.
+        /// Any lock type other than Native gets a ManagedMonitor.
         /// </summary>
         internal static IMonitor GetMonitor(ELRARIOLockType lockType)
         {
-            if (lockType == ELRARIOLockType.NATIVE)
+            if (lockType == ELRARIOLockType.Native)
             {
                 return new NativeMonitor();
             }

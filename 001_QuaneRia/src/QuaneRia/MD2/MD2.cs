@@ -15,10 +15,10 @@ namespace QuaneRia.MD2
 		private static Dictionary<object, object> instances = new Dictionary<object, object>();
 
 		// used to synchronize multi-thread accesses to the dictionary
-		private static MD2Monitor monitorInstances = new MD2Monitor();
+		private static QuaneRia.Utils.MHMonitor monitorInstances = new QuaneRia.Utils.MHMonitor();
 
 		// used to synchronize multi-thread accesses to the listeners
-		private static readonly MD2Monitor listenersMonitor_ = new MD2Monitor();
+		private static readonly QuaneRia.Utils.MHMonitor listenersMonitor_ = new QuaneRia.Utils.MHMonitor();
 
 		// keeps the native listeners alive
 		private static readonly List<object> listeners_ = new List<object>();

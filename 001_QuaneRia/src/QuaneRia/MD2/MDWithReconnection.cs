@@ -14,7 +14,7 @@ namespace QuaneRia.MD2
     {
         private readonly MD2 md2_;
 
-        private readonly MD2Monitor monitor_ = new MD2Monitor();
+        private readonly QuaneRia.Utils.MHMonitor monitor_ = new QuaneRia.Utils.MHMonitor();
 
         private volatile bool shouldStop_ = false;
         private readonly List<ConnectionInfo> pendingConnections_ = new List<ConnectionInfo>();
@@ -28,7 +28,7 @@ namespace QuaneRia.MD2
         private readonly bool stopUnderlyingOnStop_;
         private System.Threading.Thread thread_ = null;
 
-        private readonly MD2Monitor connectionListenersMonitor_ = new MD2Monitor();
+        private readonly QuaneRia.Utils.MHMonitor connectionListenersMonitor_ = new QuaneRia.Utils.MHMonitor();
         private List<IConnectionListener> connectionListeners_ = new List<IConnectionListener>();
 
         public MDWithReconnection(long reconnectionInterval, bool stopUnderlyingOnStop)

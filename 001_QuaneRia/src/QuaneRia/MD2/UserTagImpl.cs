@@ -9,7 +9,7 @@ namespace QuaneRia.MD2
     /// </summary>
     class UserTagImpl
     {
-        private static readonly MD2Monitor monitor = new MD2Monitor();
+        private static readonly QuaneRia.Utils.MHMonitor monitor = new QuaneRia.Utils.MHMonitor();
         private static readonly Dictionary<Object, Object> tags = new Dictionary<Object, Object>();
         
         internal static void Add(Object key, Object value)

@@ -1,6 +1,5 @@
 using QuaneRia.OTS;
 using System;
-using ELRARIO.Internal.Binding;
 
 namespace ELRARIO.Attributes.CSSA
 {

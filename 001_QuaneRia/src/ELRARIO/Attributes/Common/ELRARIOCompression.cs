@@ -15,7 +15,7 @@ namespace ELRARIO.Attributes.Common
         /// The starting value is the library default, which also applies when the attribute is left
         /// out.
         /// </summary>
-        private bool useCompression = Internal.DefaultsAndConstants.defaultUseCompression;
+        private bool useCompression = ELRARIO.Internal.DefaultsAndConstants.defaultUseCompression;
 
         /// <value>
         /// Optional parameter. <br/><br/>

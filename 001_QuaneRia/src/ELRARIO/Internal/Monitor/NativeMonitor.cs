@@ -1,4 +1,3 @@
-using ELRARIO.Utils;
 using System;
 
 

@@ -7,6 +7,7 @@ using QuaneRia.MD2.Session.Impl;
 using QuaneRia.OTS;
 using QuaneRia.Utils;
 using System;
+using Logger = ELRARIO.Internal.Logging.Logger;
 
 namespace ELRARIO.Internal.MH.Client
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QuaneRia.OTS;
 using QuaneRia.MD2.Session;
 using QuaneRia.MD2.Session.Impl;
-using QuaneRia.OTS.AttributeContainer;
 using log4net;
 
 namespace ELRARIO.Internal.MH.Server

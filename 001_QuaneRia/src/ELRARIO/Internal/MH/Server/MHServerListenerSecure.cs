@@ -220,6 +220,48 @@ namespace ELRARIO.Internal.MH.Server
 			return null;
 		}
 
+
+		// Async requests and signed variants are never sent by ELRARIO clients; as on the client
+		// side, they throw if the session delivers them.
+		public void AsyncRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId, SessionRequest sessionRequest)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void AsyncSecureRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId, SessionRequest sessionRequest)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void AsyncSignedMessageArrived(QuaneRia.OTS.Message message, SessionId sessionId)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void AsyncSignedRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId, SessionRequest sessionRequest)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void AsyncSignedSecureMessageArrived(QuaneRia.OTS.Message message, SessionId sessionId)
+		{
+			throw new NotSupportedException();
+		}
+
+		public void AsyncSignedSecureRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId, SessionRequest sessionRequest)
+		{
+			throw new NotSupportedException();
+		}
+
+		public QuaneRia.OTS.Message SyncSignedRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId)
+		{
+			throw new NotSupportedException();
+		}
+
+		public QuaneRia.OTS.Message SyncSignedSecureRequestArrived(QuaneRia.OTS.Message message, SessionId sessionId)
+		{
+			throw new NotSupportedException();
+		}
 		#endregion
 
 		#region Receiving

@@ -1,22 +1,48 @@
-using ELRARIO.Exceptions;
-using ELRARIO.Attributes.CSSA;
+using ELRARIO.Attributes.Common;
 using ELRARIO.Internal.Validation.Common;
 
 namespace ELRARIO.Internal.Validation.CSSA
 {
-  /// <summary>
-  /// Metadata for each server event and outbound call. ServerValidationStorage reads these, and an
-  /// unset entry causes a null dereference when it is used.
-  /// </summary>
-  internal class ServerDelegatesInfo
-  {
-    internal DelegateStorage Message { get; set; }
-    internal DelegateStorage Request { get; set; }
-    internal DelegateStorage Connected { get; set; }
-    internal DelegateStorage Disconnected { get; set; }
-    internal DelegateStorage MetaData { get; set; }
-    internal DelegateStorage Authenticated { get; set; }
-    internal DelegateStorage SendMessage { get; set; }
-    internal DelegateStorage SendRequest { get; set; }
-  }
+    /// <summary>
+    /// Holds the delegate storages found on a server class; only the server variant has a MetaData
+    /// slot.
+    /// </summary>
+    class ServerDelegatesInfo
+    {
+        internal DelegateStorage Connected { get; set; }
+
+        internal DelegateStorage Disconnected { get; set; }
+
+        internal DelegateStorage Message { get; set; }
+
+        internal DelegateStorage Request { get; set; }
+
+        internal DelegateStorage SendMessage { get; set; }
+
+        internal DelegateStorage SendRequest { get; set; }
+
+        internal DelegateStorage Authenticated { get; set; }
+
+        internal DelegateStorage MetaData { get; set; }
+    }
+
+    /// <summary>
+    /// The client variant, with the same slots as the server apart from MetaData.
+    /// </summary>
+    class ClientDelegatesInfo
+    {
+        internal DelegateStorage Connected { get; set; }
+
+        internal DelegateStorage Disconnected { get; set; }
+
+        internal DelegateStorage Message { get; set; }
+
+        internal DelegateStorage Request { get; set; }
+
+        internal DelegateStorage SendMessage { get; set; }
+
+        internal DelegateStorage SendRequest { get; set; }
+
+        internal DelegateStorage Authenticated { get; set; }
+    }
 }

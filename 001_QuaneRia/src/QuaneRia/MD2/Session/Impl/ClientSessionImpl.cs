@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using QuaneRia.MD2.Transport;
 using QuaneRia.OTS;
 using QuaneRia.Utils;
-using QuaneRia.MD2.Record;
 
 namespace QuaneRia.MD2.Session.Impl
 {

@@ -1,0 +1,13 @@
+namespace QuaneRia.MD2.Session
+{
+	/// <summary>
+	/// Kinds of session error.
+	/// </summary>
+	internal enum SessionError
+	{
+		SyncRequestOnDispatcherThread,
+		TimeoutWaitingForResponse,
+		HostWentAway,
+		AuthenticationFailed
+	}
+}

@@ -1,0 +1,9 @@
+namespace QuaneRia.OTS
+{
+    /// <summary>
+    /// Marks a schema database; Database implements it.
+    /// </summary>
+    internal interface IDatabase
+    {
+    }
+}

@@ -1,0 +1,11 @@
+namespace QuaneRia.OTS
+{
+    /// <summary>
+    /// Native states of a status.
+    /// </summary>
+    internal enum State
+    {
+        Stale = 0,
+        Live
+    }
+}
