@@ -7,7 +7,7 @@ export MONO_IOMAP=all
 # The stand-in for the native QuaneRiaAPI library, beside the assemblies that load it.
 mkdir -p out
 g++ -std=c++17 -O2 -Wall -shared -fPIC -pthread -o out/libQuaneRiaAPI.so stubs/QuaneRiaAPI/*.cpp
-for project in tests/*/*.csproj; do
+for project in tests/*/*.csproj examples/*/*.csproj; do
   dotnet build "$project" -nologo -v q -clp:NoSummary
 done
 [ "${1:-test}" = build ] && exit 0

@@ -52,7 +52,7 @@ namespace ELRARIO.Wizard.WizardManager
         public static Boolean ShowCSSAWizard(Dictionary<string, string> replacementsDictionary, 
             out CSSAData data)
         {
-            data = new CSSAData(CSSAWizardType.ClientServer);
+            data = new CSSAData(CSSAWizardType.Both);
             Internal.Wizard wizard = CreateCSSAWizard(data);
             if (wizard.ShowDialog() != DialogResult.OK)
             {

@@ -27,7 +27,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         
         internal static void ReplaceServerStrings(Dictionary<string, string> replacementsDictionary, CSSAData data)
         {
-            replacementsDictionary.Add("//$servertmainfuncattributes$", GenerateMainFunctionAttributes(data, "Server.log"));
+            replacementsDictionary.Add("//$servermainfuncattributes$", GenerateMainFunctionAttributes(data, "Server.log"));
             replacementsDictionary.Add("//$servernewevents$", GenerateServerNewEvents(data));
             replacementsDictionary.Add("//$servernewfunctions$", GenerateServerNewFunctions(data));
             replacementsDictionary.Add("//$serverclasstributes$", GenerateServerClassAttributes(data));
@@ -63,7 +63,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
 
         /// <summary>
         /// The mode's enum name is pasted in as a ELRARIOModeType member. For example,
-        /// ModeType.Authentication gives "ELRARIOModeType.Authentication", so the two enums' member
+        /// ModeType.NonSecureAuthentication gives "ELRARIOModeType.NonSecureAuthentication", so the two enums' member
         /// names must match.
         /// </summary>
         private static string GenerateMainFunctionAttributes(CSSAData data, string safeLogFileName)
@@ -85,7 +85,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// </summary>
         private static string GenerateClientNewEvents(CSSAData data)
         {
-            if(data.Mode == ModeType.Open || data.Mode == ModeType.Encryption)
+            if(data.Mode == ModeType.NonSecure || data.Mode == ModeType.Secure)
             {
                 return string.Empty;
             }
@@ -103,7 +103,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// </summary>
         private static string GenerateClientNewFunctions(CSSAData data)
         {
-            if(data.Mode == ModeType.Open || data.Mode == ModeType.Encryption)
+            if(data.Mode == ModeType.NonSecure || data.Mode == ModeType.Secure)
             {
                 return string.Empty;
             }
@@ -134,7 +134,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         {
             var attrVal = CommonReplacementManager.GenerateServiceClassAttributes(data.DataService);
 
-            if (data.Mode == ModeType.Authentication || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.Username != null && !data.Username.IsProperty)
                 {
@@ -145,7 +145,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
                     attrVal += "ELRARIOClientPassword = \"" + data.Password.Value + "\", ";
                 }
             }
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.ClientKey != null && !data.ClientKey.IsProperty)
                 {
@@ -180,7 +180,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         {
             var attrVal = CommonReplacementManager.GenerateServiceProperties(data.DataService);
 
-            if (data.Mode == ModeType.Authentication || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.Username != null && data.Username.IsProperty)
                 {
@@ -195,7 +195,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
                     attrVal += System.Environment.NewLine;
                 }
             }
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.ClientKey != null && data.ClientKey.IsProperty)
                 {
@@ -220,7 +220,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
 
             // The Authenticated subscription relies on the delegate and handler that
             // GenerateClientNewEvents and GenerateClientNewFunctions emit in these modes.
-            if (data.Mode == ModeType.Authentication || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {
                 attrVal += "\t\t\tthis.Authenticated += new Authentication(Client_Authenticated);" + System.Environment.NewLine;
 
@@ -234,7 +234,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
                     attrVal += "\t\t\tthis.Password = \"" + data.Password.Value + "\";" + System.Environment.NewLine;
                 }
             }
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.ClientKey != null && data.ClientKey.IsProperty)
                 {
@@ -256,7 +256,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// </summary>
         private static string GenerateClientConnectionEshtablishedFunctionBody(CSSAData data)
         {
-            if(data.Mode == ModeType.Authentication || data.Mode == ModeType.AuthenticationEncryption)
+            if(data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {
                 return string.Empty;
             }
@@ -276,7 +276,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// </summary>
         private static string GenerateServerNewEvents(CSSAData data)
         {
-            if (data.Mode == ModeType.Open || data.Mode == ModeType.Encryption)
+            if (data.Mode == ModeType.NonSecure || data.Mode == ModeType.Secure)
             {
                 return string.Empty;
             }
@@ -300,7 +300,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// </summary>
         private static string GenerateServerNewFunctions(CSSAData data)
         {
-            if ((data.Mode == ModeType.Open || data.Mode == ModeType.Encryption))
+            if ((data.Mode == ModeType.NonSecure || data.Mode == ModeType.Secure))
             {
                 return string.Empty;
             }
@@ -328,7 +328,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         {
             var attrVal = CommonReplacementManager.GenerateServiceClassAttributes(data.DataService);
 
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.ServerKey != null && !data.ServerKey.IsProperty)
                 {
@@ -354,12 +354,12 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
 
             // These subscriptions need the delegates and handlers from GenerateServerNewEvents and
             // GenerateServerNewFunctions, which are emitted in the same modes.
-            if (data.Mode == ModeType.Authentication || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {
                 attrVal += "\t\t\tthis.Authenticate += new CheckCredentials(Server_Authenticate);" + System.Environment.NewLine;
                 attrVal += "\t\t\tthis.Metadata += new ExtractMetaData(Server_Metadata);" + System.Environment.NewLine;
             }
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
                 if (data.ServerKey != null && data.ServerKey.IsProperty)
                 {
@@ -378,12 +378,12 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         {
             var attrVal = CommonReplacementManager.GenerateServiceProperties(data.DataService);
 
-            if (data.Mode == ModeType.Encryption || data.Mode == ModeType.AuthenticationEncryption)
+            if (data.Mode == ModeType.Secure || data.Mode == ModeType.SecureAuthentication)
             {
-                if (data.ClientKey != null && data.ClientKey.IsProperty)
+                if (data.ServerKey != null && data.ServerKey.IsProperty)
                 {
                     attrVal += "\t\t[ELRARIO.Attributes.CSSA.ELRARIOServerDecriptKey]" + System.Environment.NewLine;
-                    attrVal += "\t\tpublic string decryptKey;" + System.Environment.NewLine;
+                    attrVal += "\t\tpublic string DecryptKey { get; set; }" + System.Environment.NewLine;
                     attrVal += System.Environment.NewLine;
                 }
             }

@@ -43,7 +43,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
                 case CSSAWizardType.Server:
                     this.tbClientKey.ReadOnly = true;
                     break;
-                case CSSAWizardType.ClientAndServer:
+                case CSSAWizardType.Both:
                     break;
             }
 
@@ -66,7 +66,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
             {
                 this.firstShown = true;
 
-                this.rbSecure.Checked = this.dataCSSA.Mode == ModeType.Secure || this.dataCSSA.Mode == ModeType.SecureAutoAccept;
+                this.rbSecure.Checked = this.dataCSSA.Mode == ModeType.Secure || this.dataCSSA.Mode == ModeType.SecureAuthentication;
 
                 if (this.rbSecure.Checked)
                 {

@@ -229,7 +229,9 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
                 }
                 return;
             }
-            // Rows are handed to Add in grid order, skipping the placeholder row.
+            // The grid holds the loaded rows too, so it replaces the list. Rows are handed to Add
+            // in grid order, skipping the placeholder row.
+            this.dataMessage.Clear();
             for (int i = 0; i < dgvData.Rows.Count - 1; i++)
             {
                 DataGridViewRow row = dgvData.Rows[i];

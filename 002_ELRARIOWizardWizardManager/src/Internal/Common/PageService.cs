@@ -68,9 +68,9 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
 
                 //initializing the data
                 tbServiceName.Text = dataService.ServiceName.Value;
-                cbServiceNameIsProperty.Checked = cbServiceNameIsProperty.Checked;
+                cbServiceNameIsProperty.Checked = dataService.ServiceName.IsProperty;
                 tbServiceURL.Text = dataService.ServiceURL.Value;
-                cbServiceURLIsProperty.Checked = cbServiceURLIsProperty.Checked;
+                cbServiceURLIsProperty.Checked = dataService.ServiceURL.IsProperty;
             }
         }
 

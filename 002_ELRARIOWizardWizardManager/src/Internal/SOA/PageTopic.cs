@@ -13,7 +13,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
     {
         private SOAData dataSOA;
 
-        private bool fisrtShown = true;
+        private bool fisrtShown = false;
 
         internal PageTopic(SOAData data)
         {

@@ -32,6 +32,11 @@ namespace ELRARIOFile.Data.Common
             listData.Add(new DataPropertyInfo(propName, name, type, isProp));
         }
 
+        public void Clear()
+        {
+            listData.Clear();
+        }
+
         internal void ToStream(BinaryWriter writer)
         {
             writer.Write(listData.Count);
