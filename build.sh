@@ -12,6 +12,9 @@ for project in tests/*/*.csproj examples/*/*.csproj; do
 done
 [ "${1:-test}" = build ] && exit 0
 
+# The wizard's Generate Keys loads ELRARIO.dll from ELRARIO_HOME by a backslash path
+# (MONO_IOMAP=all); from there ELRARIO.dll finds its packages and the native stand-in in out/.
+export ELRARIO_HOME="$PWD/out" MONO_PATH="$PWD/out" LD_LIBRARY_PATH="$PWD/out"
 runner=$(ls ~/.nuget/packages/xunit.runner.console/*/tools/net48/xunit.console.exe | tail -n 1)
 run=(mono "$runner")
 if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then run=(xvfb-run -a "${run[@]}"); fi
