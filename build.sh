@@ -6,7 +6,10 @@ cd "$(dirname "$0")"
 export MONO_IOMAP=all
 # The stand-in for the native QuaneRiaAPI library, beside the assemblies that load it.
 mkdir -p out
-g++ -std=c++17 -O2 -Wall -shared -fPIC -pthread -o out/libQuaneRiaAPI.so stubs/QuaneRiaAPI/*.cpp
+g++ -std=c++17 -O2 -Wall -shared -fPIC -pthread -Wl,-soname,libQuaneRiaAPI.so -o out/libQuaneRiaAPI.so stubs/QuaneRiaAPI/*.cpp
+# Its feed adapter library, which ELRARIO loads by path (FeedAdapterPath).
+g++ -std=c++17 -O2 -Wall -shared -fPIC -Wl,-rpath,'$ORIGIN' -o out/libQuaneRiaFeedAdapters.so \
+  stubs/QuaneRiaAPI/FeedAdapters/FeedAdapters.cpp -Lout -lQuaneRiaAPI
 for project in tests/*/*.csproj examples/*/*.csproj; do
   dotnet build "$project" -nologo -v q -clp:NoSummary
 done

@@ -6,7 +6,7 @@ namespace ELRARIO.Internal
 	/// Holds a subscriber through a weak reference, so the wrapper does not keep it alive. The hash
 	/// code is taken at construction and keeps its value after the target has been collected.
 	/// </summary>
-	internal class RefererenceWrapper
+	internal class RefererenceWrapper : IEquatable<RefererenceWrapper>
 	{
 		private readonly WeakReference consumerReference;
 		private readonly int hashCode;

@@ -119,10 +119,12 @@ namespace ELRARIO.Internal.MH.Publisher
         }
 
         /// <summary>
-        /// Throws if no security handle is attached, since it is dereferenced without a check.
+        /// A topic that never had a consumer has no security handle to release.
         /// </summary>
         public void Dispose()
         {
+            if (security == null)
+                return;
             security.Close();
             security.Dispose();
             security = null;
