@@ -8,7 +8,7 @@ export MONO_IOMAP=all
 mkdir -p out
 g++ -std=c++17 -O2 -Wall -shared -fPIC -pthread -Wl,-soname,libQuaneRiaAPI.so -o out/libQuaneRiaAPI.so stubs/QuaneRiaAPI/*.cpp
 # Its feed adapter library, which ELRARIO loads by path (FeedAdapterPath).
-g++ -std=c++17 -O2 -Wall -shared -fPIC -Wl,-rpath,'$ORIGIN' -o out/libQuaneRiaFeedAdapters.so \
+g++ -std=c++17 -O2 -Wall -shared -fPIC -Wl,-rpath,'$ORIGIN' -o out/QuaneRiaFeedAdapters.dll \
   stubs/QuaneRiaAPI/FeedAdapters/FeedAdapters.cpp -Lout -lQuaneRiaAPI
 for project in tests/*/*.csproj examples/*/*.csproj; do
   dotnet build "$project" -nologo -v q -clp:NoSummary

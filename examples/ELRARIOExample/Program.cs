@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using ELRARIO;
+using ELRARIO.Attributes.CSSA;
 using ELRARIO.Attributes.Data;
 using ELRARIO.Attributes.SOA;
 
@@ -44,16 +45,74 @@ namespace ELRARIOExample
         }
     }
 
+    public delegate void ClientIdHandler(string clientId);
+    public delegate void ServerItemHandler(string clientId, Item item);
+    public delegate Item ServerRequestHandler(string clientId, Item item);
+    public delegate Item RequestHandler(Item item);
+    public delegate void SignalHandler();
+
+    [ELRARIOServer(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001")]
+    public class ExampleServer
+    {
+        [ELRARIOServerClientConnectedEvent] public event ClientIdHandler Connected;
+        [ELRARIOServerClientDisconnectedEvent] public event ClientIdHandler Disconnected;
+        [ELRARIOServerMessageEvent] public event ServerItemHandler MessageArrived;
+        [ELRARIOServerRequestEvent] public event ServerRequestHandler RequestArrived;
+        [ELRARIOServerSendMessageEvent] public event ServerItemHandler SendMessage;
+
+        public readonly ManualResetEvent ClientJoined = new ManualResetEvent(false);
+        public string ClientId;
+
+        public ExampleServer()
+        {
+            Connected += id => { Console.WriteLine("server: client " + id + " connected"); ClientId = id; ClientJoined.Set(); };
+            Disconnected += id => Console.WriteLine("server: client " + id + " disconnected");
+            MessageArrived += (id, item) => Console.WriteLine("server received message #" + item.Number + ": " + item.Text);
+            RequestArrived += (id, item) =>
+            {
+                Console.WriteLine("server received request #" + item.Number + ": " + item.Text);
+                return new Item { Number = item.Number, Text = item.Text.ToUpperInvariant() };
+            };
+        }
+
+        public void Send(Item item) { SendMessage(ClientId, item); }
+    }
+
+    [ELRARIOClient(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001")]
+    public class ExampleClient
+    {
+        [ELRARIOClientConnectionEstablishedEvent] public event SignalHandler Established;
+        [ELRARIOClientConnectionLostEvent] public event SignalHandler Lost;
+        [ELRARIOClientMessageEvent] public event ItemHandler MessageArrived;
+        [ELRARIOClientSendMessageEvent] public event ItemHandler SendMessage;
+        [ELRARIOClientSendRequestEvent] public event RequestHandler SendRequest;
+
+        public readonly ManualResetEvent Ready = new ManualResetEvent(false);
+        public readonly ManualResetEvent Answered = new ManualResetEvent(false);
+
+        public ExampleClient()
+        {
+            Established += () => { Console.WriteLine("client: connection established"); Ready.Set(); };
+            Lost += () => Console.WriteLine("client: connection lost");
+            MessageArrived += item => { Console.WriteLine("client received message #" + item.Number + ": " + item.Text); Answered.Set(); };
+        }
+
+        public void Send(Item item) { SendMessage(item); }
+
+        public Item Ask(Item item) { return SendRequest(item); }
+    }
+
     /// <summary>
     /// A service provider publishes the items given on the command line; a consumer of the same
-    /// service prints what it receives.
+    /// service prints what it receives. Then a session client sends the items to a session server
+    /// as messages and all of them as one request, and the server answers with a message.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
             ELRARIOManager manager = ELRARIOManager.Manager;
-            manager.FeedAdapterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libQuaneRiaFeedAdapters.so");
+            manager.FeedAdapterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QuaneRiaFeedAdapters.dll");
 
             int expected = args.Length;
             CountdownEvent received = new CountdownEvent(Math.Max(expected, 1));
@@ -77,7 +136,32 @@ namespace ELRARIOExample
             manager.UnregisterServiceConsumer(consumer);
             manager.UnregisterServiceProvider(provider);
             Console.WriteLine(all ? "All items received." : "Not every item arrived.");
-            return all ? 0 : 1;
+            return all && Session(manager, args) ? 0 : 1;
+        }
+
+        private static bool Session(ELRARIOManager manager, string[] args)
+        {
+            ExampleServer server = new ExampleServer();
+            ExampleClient client = new ExampleClient();
+            manager.RegisterSessionServer(server);
+            manager.RegisterSessionClient(client);
+            bool ready = client.Ready.WaitOne(30000) && server.ClientJoined.WaitOne(30000);
+            if (ready)
+            {
+                for (int i = 0; i < args.Length; i++)
+                {
+                    Console.WriteLine("client sends message #" + (i + 1) + ": " + args[i]);
+                    client.Send(new Item { Number = i + 1, Text = args[i] });
+                }
+                Item answer = client.Ask(new Item { Number = args.Length, Text = string.Join(" ", args) });
+                Console.WriteLine("client got the answer #" + answer.Number + ": " + answer.Text);
+                server.Send(new Item { Number = 0, Text = "thanks, " + args.Length + " items" });
+                ready = client.Answered.WaitOne(10000);
+            }
+            manager.UnregisterSessionClient(client);
+            manager.UnregisterSessionServer(server);
+            Console.WriteLine(ready ? "Session done." : "The session did not come up.");
+            return ready;
         }
     }
 }

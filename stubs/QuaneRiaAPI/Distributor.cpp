@@ -8,7 +8,6 @@
 
 #include <algorithm>
 #include <cctype>
-#include <condition_variable>
 #include <deque>
 #include <functional>
 #include <map>
@@ -29,10 +28,8 @@ namespace {
 // Runs an MD2 instance's callbacks one after another on a thread of its own.
 struct Dispatcher {
     std::mutex mutex;
-    std::condition_variable idle;
     std::deque<std::function<void()>> queue;
     bool running = false, stopped = false;
-    std::thread::id worker;
 
     void post(Obj* owner, std::function<void()> call)
     {
@@ -48,7 +45,6 @@ struct Dispatcher {
     void run()
     {
         std::unique_lock<std::mutex> lock(mutex);
-        worker = std::this_thread::get_id();
         while (!queue.empty()) {
             std::function<void()> call = std::move(queue.front());
             queue.pop_front();
@@ -57,17 +53,15 @@ struct Dispatcher {
             lock.lock();
         }
         running = false;
-        worker = std::thread::id();
-        idle.notify_all();
     }
 
-    // No callback after this; waits for the one under way unless called from it.
+    // No callback after this but the one under way, which may be waiting for the caller's lock;
+    // the thread ends by itself once that returns.
     void stop()
     {
-        std::unique_lock<std::mutex> lock(mutex);
+        std::lock_guard<std::mutex> lock(mutex);
         stopped = true;
         queue.clear();
-        if (worker != std::this_thread::get_id()) idle.wait(lock, [this] { return !running; });
     }
 };
 

@@ -108,7 +108,7 @@ namespace ELRARIO.Tests.SOA
 
         public SOATests()
         {
-            Manager.FeedAdapterPath = Path.Combine(Path.GetDirectoryName(typeof(SOATests).Assembly.Location), "libQuaneRiaFeedAdapters.so");
+            Manager.FeedAdapterPath = Path.Combine(Path.GetDirectoryName(typeof(SOATests).Assembly.Location), "QuaneRiaFeedAdapters.dll");
         }
 
         public void Dispose()

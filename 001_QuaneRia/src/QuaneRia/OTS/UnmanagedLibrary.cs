@@ -23,11 +23,12 @@ namespace QuaneRia.OTS
         private IntPtr library_;
 
         /// <summary>
-        /// Throws when the library can't be loaded.
+        /// Throws when the library can't be loaded. Windows separators in the path are read as
+        /// this machine's.
         /// </summary>
         public UnmanagedLibrary(string fileName)
         {
-            library_ = dlopen(fileName, RTLD_NOW);
+            library_ = dlopen(fileName.Replace('\\', System.IO.Path.DirectorySeparatorChar), RTLD_NOW);
             if (library_ == IntPtr.Zero)
                 throw new DllNotFoundException("Cannot load " + fileName + ": " + Marshal.PtrToStringAnsi(dlerror()));
         }

@@ -106,8 +106,8 @@ namespace QuaneRia.MD2.Transport
             testInstrumentName = generateTestInstrumentName();
 
             // A path set through SetFeedAdaptersPath beforehand takes precedence over the default
-            // next to the executing assembly.
-            if (feedAdaptersPath == null)
+            // next to the executing assembly; an empty one means none was found.
+            if (string.IsNullOrEmpty(feedAdaptersPath))
             {
                 // set the default path for Production if nothing was set
                 feedAdaptersPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)

@@ -83,8 +83,9 @@ namespace ELRARIO.Internal.MH.Client
             object reference = refWrapper.Reference;
             if (reference != null)
             {
-                clientStorage.SendConnected(reference);
+                // Ready before the event, so that its handlers can send.
                 readyToSend.Value = true;
+                clientStorage.SendConnected(reference);
             }
         }
 

@@ -168,11 +168,11 @@ namespace ELRARIO.Internal.Validation.CSSA
         object[] dataObject = null;
         if (this.dataConversionType == ELRARIODataConversionType.Managed)
         {
-          dataObject = new object[] { this.dataManager.GetObject(properties, values, this.Data.Message.Parameter, this.memStream, this.useCompression) };
+          dataObject = new object[] { clientID, this.dataManager.GetObject(properties, values, this.Data.Message.Parameter, this.memStream, this.useCompression) };
         }
         else
         {
-          dataObject = new object[] { this.dataManager.GetObject(properties, values, this.Data.Message.Parameter, this.byteBuffer, this.useCompression) };
+          dataObject = new object[] { clientID, this.dataManager.GetObject(properties, values, this.Data.Message.Parameter, this.byteBuffer, this.useCompression) };
         }
         foreach (Delegate invocation in invocations)
         {
@@ -202,11 +202,11 @@ namespace ELRARIO.Internal.Validation.CSSA
         object[] dataObject = null;
         if (this.dataConversionType == ELRARIODataConversionType.Managed)
         {
-          dataObject = new object[] { this.dataManager.GetObject(properties, values, this.Data.Request.Parameter, this.memStream, this.useCompression) };
+          dataObject = new object[] { clientID, this.dataManager.GetObject(properties, values, this.Data.Request.Parameter, this.memStream, this.useCompression) };
         }
         else
         {
-          dataObject = new object[] { this.dataManager.GetObject(properties, values, this.Data.Request.Parameter, this.byteBuffer, this.useCompression) };
+          dataObject = new object[] { clientID, this.dataManager.GetObject(properties, values, this.Data.Request.Parameter, this.byteBuffer, this.useCompression) };
         }
         foreach (Delegate invocation in invocations)
         {
