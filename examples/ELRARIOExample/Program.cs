@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using ELRARIO;
 using ELRARIO.Attributes.CSSA;
@@ -50,10 +51,14 @@ namespace ELRARIOExample
     public delegate Item ServerRequestHandler(string clientId, Item item);
     public delegate Item RequestHandler(Item item);
     public delegate void SignalHandler();
+    public delegate bool CredentialsHandler(string clientId, string username, string password);
+    public delegate void AuthenticatedHandler(string message, bool success);
 
-    [ELRARIOServer(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001")]
+    [ELRARIOServer(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001", ELRARIOServerDecryptKey = null)]
     public class ExampleServer
     {
+        [ELRARIOServerDecriptKey] public string DecryptKey { get; set; }
+        [ELRARIOServerAuthenticateEvent] public event CredentialsHandler Authenticate;
         [ELRARIOServerClientConnectedEvent] public event ClientIdHandler Connected;
         [ELRARIOServerClientDisconnectedEvent] public event ClientIdHandler Disconnected;
         [ELRARIOServerMessageEvent] public event ServerItemHandler MessageArrived;
@@ -63,8 +68,14 @@ namespace ELRARIOExample
         public readonly ManualResetEvent ClientJoined = new ManualResetEvent(false);
         public string ClientId;
 
-        public ExampleServer()
+        public ExampleServer(string decryptKey)
         {
+            DecryptKey = decryptKey;
+            Authenticate += (id, user, password) =>
+            {
+                Console.WriteLine("server checks the credentials of " + user);
+                return user == "example" && password == "pass";
+            };
             Connected += id => { Console.WriteLine("server: client " + id + " connected"); ClientId = id; ClientJoined.Set(); };
             Disconnected += id => Console.WriteLine("server: client " + id + " disconnected");
             MessageArrived += (id, item) => Console.WriteLine("server received message #" + item.Number + ": " + item.Text);
@@ -78,9 +89,13 @@ namespace ELRARIOExample
         public void Send(Item item) { SendMessage(ClientId, item); }
     }
 
-    [ELRARIOClient(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001")]
+    [ELRARIOClient(ELRARIOServiceName = "Session", ELRARIOUrl = "tcp://127.0.0.1:9001", ELRARIOClientEncryptKey = null)]
     public class ExampleClient
     {
+        [ELRARIOClientEncryptKey] public string EncryptKey { get; set; }
+        [ELRARIOClientUsername] public string Username = "example";
+        [ELRARIOClientPassword] public string Password = "pass";
+        [ELRARIOClientAuthenticatedEvent] public event AuthenticatedHandler Authenticated;
         [ELRARIOClientConnectionEstablishedEvent] public event SignalHandler Established;
         [ELRARIOClientConnectionLostEvent] public event SignalHandler Lost;
         [ELRARIOClientMessageEvent] public event ItemHandler MessageArrived;
@@ -90,9 +105,12 @@ namespace ELRARIOExample
         public readonly ManualResetEvent Ready = new ManualResetEvent(false);
         public readonly ManualResetEvent Answered = new ManualResetEvent(false);
 
-        public ExampleClient()
+        public ExampleClient(string encryptKey, bool authenticates)
         {
-            Established += () => { Console.WriteLine("client: connection established"); Ready.Set(); };
+            EncryptKey = encryptKey;
+            // Where the client authenticates, it may send once the server accepted it.
+            Established += () => { Console.WriteLine("client: connection established"); if (!authenticates) Ready.Set(); };
+            Authenticated += (message, success) => { Console.WriteLine("client: authenticated " + success); if (success) Ready.Set(); };
             Lost += () => Console.WriteLine("client: connection lost");
             MessageArrived += item => { Console.WriteLine("client received message #" + item.Number + ": " + item.Text); Answered.Set(); };
         }
@@ -105,12 +123,19 @@ namespace ELRARIOExample
     /// <summary>
     /// A service provider publishes the items given on the command line; a consumer of the same
     /// service prints what it receives. Then a session client sends the items to a session server
-    /// as messages and all of them as one request, and the server answers with a message.
+    /// as messages and all of them as one request, and the server answers with a message; the
+    /// session runs in the mode given with --mode, with keys made by GenerateKeys.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
+            ELRARIOModeType mode = ELRARIOModeType.NonSecure;
+            if (args.Length >= 2 && args[0] == "--mode")
+            {
+                mode = (ELRARIOModeType)Enum.Parse(typeof(ELRARIOModeType), args[1]);
+                args = args.Skip(2).ToArray();
+            }
             ELRARIOManager manager = ELRARIOManager.Manager;
             manager.FeedAdapterPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "QuaneRiaFeedAdapters.dll");
 
@@ -136,13 +161,19 @@ namespace ELRARIOExample
             manager.UnregisterServiceConsumer(consumer);
             manager.UnregisterServiceProvider(provider);
             Console.WriteLine(all ? "All items received." : "Not every item arrived.");
-            return all && Session(manager, args) ? 0 : 1;
+            return all && Session(manager, mode, args) ? 0 : 1;
         }
 
-        private static bool Session(ELRARIOManager manager, string[] args)
+        private static bool Session(ELRARIOManager manager, ELRARIOModeType mode, string[] args)
         {
-            ExampleServer server = new ExampleServer();
-            ExampleClient client = new ExampleClient();
+            string clientKey, serverKey;
+            ELRARIOManager.GenerateKeys(EncryptionKeySize.e1024bit, out clientKey, out serverKey);
+            manager.DefaultClientKey = clientKey;
+            manager.DefaultServerKey = serverKey;
+            manager.ModeType = mode;
+            Console.WriteLine("session mode: " + mode);
+            ExampleServer server = new ExampleServer(serverKey);
+            ExampleClient client = new ExampleClient(clientKey, mode == ELRARIOModeType.NonSecureAuthentication || mode == ELRARIOModeType.SecureAuthentication);
             manager.RegisterSessionServer(server);
             manager.RegisterSessionClient(client);
             bool ready = client.Ready.WaitOne(30000) && server.ClientJoined.WaitOne(30000);

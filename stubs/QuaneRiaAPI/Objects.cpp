@@ -360,3 +360,129 @@ MH_API i32 MH_ByteBuffer_readString(ByteBuffer* b, char16_t* buffer, i32* length
     buffer[n] = 0;
     return 0;
 }
+
+// ---- Encoding ----
+// Signed numbers are zigzag variable-length integers. A serialized message is its value count,
+// then per value the record id, whether it is an array delta, and the value.
+
+MH_API i32 MH_Encoding_encodeSigned(ByteBuffer* b, i64 v)
+{
+    uint64_t rest = (static_cast<uint64_t>(v) << 1) ^ static_cast<uint64_t>(v >> 63);
+    do {
+        uint8_t byte = rest & 0x7F;
+        rest >>= 7;
+        if (rest) byte |= 0x80;
+        b->data.push_back(byte);
+    } while (rest);
+    return 0;
+}
+
+MH_API i32 MH_Encoding_decodeSigned(ByteBuffer* b, i64* v)
+{
+    uint64_t result = 0;
+    for (int shift = 0; shift < 64; shift += 7) {
+        if (b->position >= b->data.size()) return 1;
+        uint8_t byte = b->data[b->position++];
+        result |= static_cast<uint64_t>(byte & 0x7F) << shift;
+        if (!(byte & 0x80)) {
+            *v = static_cast<i64>(result >> 1) ^ -static_cast<i64>(result & 1);
+            return 0;
+        }
+    }
+    return 1;
+}
+
+static void writeValue(ByteBuffer* b, const Value* v)
+{
+    uint8_t kind = static_cast<uint8_t>(v->kind);
+    b->put(&kind, 1);
+    switch (v->kind) {
+    case Value::Int: b->put(&v->integer, sizeof v->integer); break;
+    case Value::String: MH_ByteBuffer_putString(b, v->text.data(), static_cast<i32>(v->text.size())); break;
+    case Value::Bytes: {
+        i32 n = static_cast<i32>(v->bytes.size());
+        b->put(&n, sizeof n);
+        b->data.insert(b->data.end(), v->bytes.begin(), v->bytes.end());
+        break;
+    }
+    case Value::Delta:
+        b->put(&v->delta->operand, sizeof v->delta->operand);
+        writeValue(b, v->delta->value.get());
+        break;
+    }
+}
+
+static Ref<Value> readValue(ByteBuffer* b)
+{
+    uint8_t kind = 0;
+    if (!b->read(&kind, 1) || kind > Value::Delta) return Ref<Value>();
+    Ref<Value> v = Ref<Value>::adopt(new Value(static_cast<Value::Kind>(kind)));
+    switch (v->kind) {
+    case Value::Int:
+        if (!b->read(&v->integer, sizeof v->integer)) return Ref<Value>();
+        break;
+    case Value::String: {
+        i32 n = 0;
+        if (!b->read(&n, sizeof n) || n < 0) return Ref<Value>();
+        for (i32 i = 0; i < n; i++) {
+            char16_t c;
+            if (!b->read(&c, 2)) return Ref<Value>();
+            v->text.push_back(c);
+        }
+        break;
+    }
+    case Value::Bytes: {
+        i32 n = 0;
+        if (!b->read(&n, sizeof n) || n < 0 || b->position + n > b->data.size()) return Ref<Value>();
+        v->bytes.assign(b->data.begin() + b->position, b->data.begin() + b->position + n);
+        b->position += n;
+        break;
+    }
+    case Value::Delta: {
+        Ref<ArrayDelta> delta = Ref<ArrayDelta>::adopt(new ArrayDelta());
+        if (!b->read(&delta->operand, sizeof delta->operand)) return Ref<Value>();
+        delta->value = readValue(b);
+        if (!delta->value) return Ref<Value>();
+        v->delta = delta;
+        break;
+    }
+    }
+    return v;
+}
+
+MH_API i32 MH_Encoding_serialize(ByteBuffer* b, Message* m, i64)
+{
+    LOCK;
+    i32 count = static_cast<i32>(m->values.size());
+    b->put(&count, sizeof count);
+    for (const Ref<RecordValue>& rv : m->values) {
+        uint8_t isDelta = rv->isArrayDelta;
+        b->put(&rv->record->id, sizeof rv->record->id);
+        b->put(&isDelta, 1);
+        writeValue(b, rv->value.get());
+    }
+    return 0;
+}
+
+// The records are those of the database with the same ids; NULL when the data doesn't fit it.
+MH_API void* MH_Encoding_deserialize(ByteBuffer* b, Database* db)
+{
+    LOCK;
+    i32 count = 0;
+    if (!b->read(&count, sizeof count) || count < 0) return nullptr;
+    Ref<Message> message = Ref<Message>::adopt(new Message());
+    for (i32 i = 0; i < count; i++) {
+        i64 id = 0;
+        uint8_t isDelta = 0;
+        if (!b->read(&id, sizeof id) || !b->read(&isDelta, 1)) return nullptr;
+        i32 index = MH_Database_indexOfRecord(db, id);
+        Ref<Value> value = readValue(b);
+        if (index < 0 || !value) return nullptr;
+        Ref<RecordValue> rv = Ref<RecordValue>::adopt(new RecordValue());
+        rv->record = db->records[index];
+        rv->value = value;
+        rv->isArrayDelta = isDelta != 0;
+        message->values.push_back(rv);
+    }
+    return give(message);
+}

@@ -262,7 +262,7 @@ namespace ELRARIO.Internal.Validation
                 clientPassword = fieldsAndPropsValidator.ValidatePassword(type.FullName, cpfclient, elrarioClientPassword, password, modeType);
             }
             // Non-secure modes keep the default client key rather than one taken from the object.
-            string clientEncryptKey = DefaultsAndConstants.defaultClientKey;
+            string clientEncryptKey = defaultClientKey;
             // SecureAuthentication passes both this check and the one above, so such a client gets
             // credentials and an encryption key.
             if (modeType == ELRARIOModeType.Secure || modeType == ELRARIOModeType.SecureAuthentication)

@@ -122,9 +122,9 @@ namespace ELRARIO.Internal.MH.Server
 			if (this.clientIDs.TryGetValue(sessionId, out sConn))
 			{
 				object serviceObject = this.refWrapper.Reference;
-				// If the service object is no longer available, the connection stays not ready,
-				// and sends to it throw.
-				if (serviceObject != null)
+				// If the service object is no longer available, or the handshake failed, the
+				// connection stays not ready, and sends to it throw.
+				if (serviceObject != null && error == null)
 				{
 					sConn.ReadyToSend = true;
 

@@ -135,6 +135,9 @@ namespace ELRARIO.Internal.Validation.CSSA
     /// </summary>
     internal string SendMetaData(object server, string username)
     {
+      // The meta-data event is optional.
+      if (this.Data.MetaData == null)
+        return string.Empty;
       FieldInfo providerDelegateField = server.GetType().GetField(this.Data.MetaData.EventName, BindingFlags.NonPublic | BindingFlags.Instance);
       MulticastDelegate providerDelegate = (MulticastDelegate)providerDelegateField.GetValue(server);
       if (providerDelegate != null)

@@ -117,7 +117,17 @@ namespace QuaneRia.MD2.Session.Impl
             if (recordValue != null)
             {
                 byte[] encryptedPayload = recordValue.Value.ArrayDelta.Value.ArrI8AsU8;
-                byte[] payload = SecurityManager.DecryptASK(encryptedPayload, this.hostKey);
+                byte[] payload;
+                try
+                {
+                    payload = SecurityManager.DecryptASK(encryptedPayload, this.hostKey);
+                }
+                catch (Exception)
+                {
+                    // A client key of another pair can't be read with this host's key.
+                    this.handleAuthenticationFailed(sessionRequest, sessionId);
+                    return;
+                }
                 string payloadStr = null;
                 try
                 {
