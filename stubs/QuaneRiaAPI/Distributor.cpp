@@ -117,7 +117,7 @@ struct Security : Obj {
     std::vector<Ref<PublisherSecurity>> sources;
 };
 
-struct Services : Obj { Ref<Feed> feed; std::vector<Ref<Service>> services; };
+struct Services : Obj { Ref<Feed> feed; };
 struct PublisherServices : Obj { Ref<Feed> feed; };
 struct Securities : Obj { Ref<Service> service; };
 
