@@ -1,9 +1,9 @@
-// Stand-in for the native QuaneRiaAPI library (see QuaneRiaAPI.h): the MD2 engine and an
-// in-process distributor. Feed adapters connect to a URL; a subscriber's security is routed to
-// every publisher service of the same URL and service name, whatever MD2 instance holds it. A
-// subscription that finds no publisher waits for one. Callbacks run on each MD2's own thread, in
-// the order they were raised, with no lock held; the thread ends when it has nothing to do.
-// Everything stays within this process.
+// Stand-in for the native QuaneRiaAPI library, which routes data within one process only (see
+// QuaneRiaAPI.h): the MD2 engine and an in-process distributor. Feed adapters connect to a URL; a
+// subscriber's security is routed to every publisher service of the same URL and service name,
+// whatever MD2 instance holds it. A subscription that finds no publisher waits for one. Callbacks
+// run on each MD2's own thread, in the order they were raised, with no lock held; the thread ends
+// when it has nothing to do. Everything stays within this process.
 #include "QuaneRiaAPI.h"
 
 #include <algorithm>

@@ -1,6 +1,7 @@
-// Stand-in for the native QuaneRiaAPI library (see QuaneRiaAPI.h): the critical sections and
-// events behind QuaneRia.Utils.MHMonitor and QuaneRia.OTS.OTSMonitor. A critical section is a
-// recursive lock; an event is manual-reset, starts clear, and a set wakes every waiter.
+// Stand-in for the native QuaneRiaAPI library, which routes data within one process only (see
+// QuaneRiaAPI.h): the critical sections and events behind QuaneRia.Utils.MHMonitor and
+// QuaneRia.OTS.OTSMonitor. A critical section is a recursive lock; an event is manual-reset, starts
+// clear, and a set wakes every waiter.
 #include "QuaneRiaAPI.h"
 
 #include <chrono>

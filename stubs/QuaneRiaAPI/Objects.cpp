@@ -1,6 +1,6 @@
-// Stand-in for the native QuaneRiaAPI library (see QuaneRiaAPI.h): the data model. Values, array
-// deltas, statuses, schema databases with their tables and records, messages of record values,
-// and byte buffers.
+// Stand-in for the native QuaneRiaAPI library, which routes data within one process only (see
+// QuaneRiaAPI.h): the data model. Values, array deltas, statuses, schema databases with their
+// tables and records, messages of record values, and byte buffers.
 #include "QuaneRiaAPI.h"
 #include "Objects.h"
 

@@ -1,4 +1,5 @@
-// Stand-in for the native QuaneRiaAPI library (see QuaneRiaAPI.h): the objects of the data model.
+// Stand-in for the native QuaneRiaAPI library, which routes data within one process only (see
+// QuaneRiaAPI.h): the objects of the data model.
 #pragma once
 
 #include "QuaneRiaAPI.h"
