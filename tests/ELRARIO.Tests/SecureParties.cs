@@ -79,4 +79,28 @@ namespace ELRARIO.Tests.CSSA
 
         public Note Ask(Note note) { return SendRequest(note); }
     }
+
+    /// <summary>A server of the same service that leaves out the optional meta-data event.</summary>
+    [ELRARIOServer(ELRARIOServiceName = "Vault", ELRARIOUrl = "tcp://127.0.0.1:9300", ELRARIOServerDecryptKey = null)]
+    public class GateServer
+    {
+        [ELRARIOServerClientConnectedEvent] public event ClientIdHandler Connected;
+        [ELRARIOServerClientDisconnectedEvent] public event ClientIdHandler Disconnected;
+        [ELRARIOServerMessageEvent] public event ServerNoteHandler MessageArrived;
+        [ELRARIOServerSendMessageEvent] public event ServerNoteHandler SendMessage;
+        [ELRARIOServerAuthenticateEvent] public event CredentialsHandler Authenticate;
+
+        [ELRARIOServerDecriptKey] public string DecryptKey { get; set; }
+
+        public readonly BlockingCollection<string> Joined = new BlockingCollection<string>();
+
+        public GateServer(string decryptKey)
+        {
+            DecryptKey = decryptKey;
+            Connected += id => Joined.Add(id);
+            Disconnected += id => { };
+            MessageArrived += (id, note) => { };
+            Authenticate += (id, user, password) => true;
+        }
+    }
 }

@@ -114,5 +114,26 @@ namespace ELRARIO.Tests.CSSA
                 Manager.UnregisterSessionServer(server);
             }
         }
+
+        [Fact]
+        public void ServerWithoutMetaDataEventAcceptsClients()
+        {
+            Manager.ModeType = ELRARIOModeType.NonSecureAuthentication;
+            GateServer server = new GateServer(ServerKey);
+            VaultClient client = new VaultClient(ClientKey, "bob", "any");
+            Manager.RegisterSessionServer(server);
+            Manager.RegisterSessionClient(client);
+            try
+            {
+                Assert.Equal("established", Take(client.Events));
+                Assert.Equal("authenticated:True", Take(client.Events));
+                Take(server.Joined);
+            }
+            finally
+            {
+                Manager.UnregisterSessionClient(client);
+                Manager.UnregisterSessionServer(server);
+            }
+        }
     }
 }
