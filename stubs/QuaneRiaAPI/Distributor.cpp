@@ -88,7 +88,7 @@ struct Security;
 struct PublisherService : Obj {
     Ref<MD2> md2;
     std::u16string name;
-    Ref<Obj> database, status;
+    Ref<Obj> status;
     const PubListener* listener = nullptr;
     Ref<Feed> feed;  // the publishing feed it was added to
     std::map<std::u16string, Ref<PublisherSecurity>> securities;
@@ -187,14 +187,20 @@ void matchPublisher(PublisherService* service)
     for (const Ref<Security>& sub : subscriptions()) match(sub.get(), service);
 }
 
-// Detaches a subscription from one source; the last subscriber closes the publisher's security.
-void detach(Security* sub, const Ref<PublisherSecurity>& ps, bool tellPublisher)
+// Takes a publisher's security out of routing; false when it was out already.
+bool unroute(const Ref<PublisherSecurity>& ps)
 {
-    erase(ps->subscribers, sub);
-    if (!ps->subscribers.empty() || !ps->routed) return;
+    if (!ps->routed) return false;
     ps->routed = false;
     ps->service->securities.erase(ps->name);
-    if (tellPublisher) postClose(ps);
+    return true;
+}
+
+// Detaches a subscription from one source; the last subscriber closes the publisher's security.
+void detach(Security* sub, const Ref<PublisherSecurity>& ps)
+{
+    erase(ps->subscribers, sub);
+    if (ps->subscribers.empty() && unroute(ps)) postClose(ps);
 }
 
 void closeSubscription(Security* sub)
@@ -206,7 +212,7 @@ void closeSubscription(Security* sub)
     erase(subscriptions(), keep);
     std::vector<Ref<PublisherSecurity>> sources;
     sources.swap(sub->sources);
-    for (const Ref<PublisherSecurity>& ps : sources) detach(sub, ps, true);
+    for (const Ref<PublisherSecurity>& ps : sources) detach(sub, ps);
 }
 
 void post(Security* sub, std::function<void(Security*)> call)
@@ -247,13 +253,12 @@ MH_API i32 MH_MD2_addSubFeed(MD2* md2, Adapter* adapter, const void*, i32, i32, 
     return addFeed(md2, adapter, result, error);
 }
 
-MH_API i32 MH_MD2_createPublisherService(MD2* md2, S name, Obj* database, const PubListener* listener, i32, i32, i32, i32, void** result, E error)
+MH_API i32 MH_MD2_createPublisherService(MD2* md2, S name, Obj*, const PubListener* listener, i32, i32, i32, i32, void** result, E error)
 {
     noError(error);
     PublisherService* service = new PublisherService();
     service->md2 = md2;
     service->name = str(name);
-    service->database = database;
     service->listener = listener;
     LOCK;
     created().push_back(Ref<PublisherService>::adopt(service));
@@ -395,10 +400,7 @@ MH_API void MH_PublisherSecurity_drop(PublisherSecurity* ps, i32 dropType, S rea
     Ref<PublisherSecurity> keep(ps);
     std::u16string why = str(reason);
     std::string text(why.begin(), why.end());
-    if (ps->routed) {
-        ps->routed = false;
-        ps->service->securities.erase(ps->name);
-    }
+    unroute(ps);
     std::vector<Security*> subs;
     subs.swap(ps->subscribers);
     for (Security* sub : subs) {

@@ -5,7 +5,6 @@
 #include "Objects.h"
 
 #include <cstring>
-#include <functional>
 
 std::recursive_mutex& apiLock()
 {
