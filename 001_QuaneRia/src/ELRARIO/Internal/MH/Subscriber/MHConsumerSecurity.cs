@@ -73,7 +73,7 @@ namespace ELRARIO.Internal.MH.Subscriber
             monitor.Enter();
             try
             {
-                storageCopy = storages;
+                storageCopy = new Dictionary<ConsumerValidationStorage, RefererenceWrapper>(storages);
             }
             finally
             {
