@@ -25,9 +25,12 @@ status=0
 : > out/test.log
 # One runner process per test assembly: Mono is unsteady with several AppDomains in one process.
 for tests in out/*.Tests.dll; do
-  "${run[@]}" "$tests" -noshadow -appdomains denied | tee -a out/test.log || status=$?
+  "${run[@]}" "$tests" -noshadow -appdomains denied | tee -a out/test.log || {
+    status=$?; echo "$tests: the runner exited with $status" | tee -a out/test.log; }
 done
 # The runner's summary as one plain line: N passed, N failed
 awk '/Total: [0-9]+, Errors/ { gsub(",", ""); t += $3; e += $5; f += $7; s += $9 }
-     END { printf "tests: %d passed, %d failed, %d skipped\n", t - e - f - s, e + f, s }' out/test.log
+     /the runner exited/ { r++ }
+     END { printf "tests: %d passed, %d failed, %d skipped%s\n", t - e - f - s, e + f, s,
+           r ? ", " r " runner(s) failed" : "" }' out/test.log
 exit $status
