@@ -84,8 +84,10 @@ namespace WizardManager.Tests
             Assert.Contains("ELRARIOLogFileName = \"wizard.log\"", replacements[mainKey]);
             Assert.Contains("ELRARIOLockType.Native", replacements[mainKey]);
             Assert.Contains("ELRARIOModeType." + mode + ")", replacements[mainKey]);
-            Assert.Contains("public double price { get; set; }", replacements["//$messageproperties$"]);
-            Assert.Contains("public string symbol;", replacements["//$messageproperties$"]);
+            Assert.Contains("\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"Price\")]" + Environment.NewLine
+                + "\t\tpublic double price { get; set; }" + Environment.NewLine, replacements["//$messageproperties$"]);
+            Assert.Contains("\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"Symbol\")]" + Environment.NewLine
+                + "\t\tpublic string symbol;" + Environment.NewLine, replacements["//$messageproperties$"]);
         }
 
         private static void AssertData(CSSAData data, ModeType mode)

@@ -123,7 +123,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
                 if (item.IsProperty == false)
                 {
                     newContent += Environment.NewLine;
-                    newContent += $"\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"{item.DataName}\")]" + Environment.NewLine;
+                    newContent += $"\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"{item.PropertyName}\")]" + Environment.NewLine;
                     newContent += $"\t\tpublic {item.DataType} {item.DataName};" + Environment.NewLine;
                 }
             }
@@ -133,7 +133,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
                 if (item.IsProperty == true)
                 {
                     newContent += Environment.NewLine;
-                    newContent += $"\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"{item.DataName}\")]" + Environment.NewLine;
+                    newContent += $"\t\t[ELRARIO.Attributes.Data.ELRARIOProperty(ELRARIOPropertyName = \"{item.PropertyName}\")]" + Environment.NewLine;
                     // The doubled braces produce the literal "{ get; set; }".
                     newContent += $"\t\tpublic {item.DataType} {item.DataName} {{ get; set; }}" + Environment.NewLine;
                 }
