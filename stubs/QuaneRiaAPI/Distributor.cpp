@@ -20,7 +20,7 @@ struct SecListener {
     RefFn addref, release;
     void (*onUpdate)(H listener, H security, H message, i32 isImage);
     void (*onNewState)(H listener, H security, H oldStatus, H newStatus);
-    void (*onSecurityDropped)(H listener, H security, i32 dropType, const char* reason);
+    void (*onSecurityDropped)(H listener, H security, i32 dropType, S reason);
 };
 
 namespace {
@@ -399,7 +399,6 @@ MH_API void MH_PublisherSecurity_drop(PublisherSecurity* ps, i32 dropType, S rea
     LOCK;
     Ref<PublisherSecurity> keep(ps);
     std::u16string why = str(reason);
-    std::string text(why.begin(), why.end());
     unroute(ps);
     std::vector<Security*> subs;
     subs.swap(ps->subscribers);
@@ -409,8 +408,8 @@ MH_API void MH_PublisherSecurity_drop(PublisherSecurity* ps, i32 dropType, S rea
         sub->open = false;
         sub->service->securities.erase(sub->name);
         erase(subscriptions(), Ref<Security>(sub));
-        post(sub, [dropType, text](Security* s) {
-            s->listener->onSecurityDropped(const_cast<SecListener*>(s->listener), s, dropType, text.c_str());
+        post(sub, [dropType, why](Security* s) {
+            s->listener->onSecurityDropped(const_cast<SecListener*>(s->listener), s, dropType, why.c_str());
         });
     }
 }

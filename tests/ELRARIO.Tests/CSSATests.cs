@@ -124,6 +124,42 @@ namespace ELRARIO.Tests.CSSA
         }
 
         [Fact]
+        public void ARequestToOneClientOutlivesAnotherClientLeaving()
+        {
+            ChatServer server = new ChatServer();
+            ChatClient leaving = new ChatClient(), staying = new ChatClient();
+            Manager.RegisterSessionServer(server);
+            Manager.RegisterSessionClient(leaving);
+            Manager.RegisterSessionClient(staying);
+            try
+            {
+                Assert.Equal("established", Take(leaving.Events));
+                Assert.Equal("established", Take(staying.Events));
+                string a = Take(server.Joined), b = Take(server.Joined);
+                string stayingId = staying.Ask(new Note { Number = 0, Text = "who" }).Text.Split('@')[1];
+                string leavingId = stayingId == a ? b : a;
+
+                // The staying client answers the server only once the other one has left it.
+                string left = null;
+                staying.RequestArrived += note =>
+                {
+                    Manager.UnregisterSessionClient(leaving);
+                    server.Left.TryTake(out left, 30000);
+                    return null;
+                };
+                Note reply = server.Ask(stayingId, new Note { Number = 9, Text = "ping" });
+                Assert.Equal(leavingId, left);
+                Assert.Equal(10, reply.Number);
+                Assert.Equal("re:ping", reply.Text);
+            }
+            finally
+            {
+                Manager.UnregisterSessionClient(staying);
+                Manager.UnregisterSessionServer(server);
+            }
+        }
+
+        [Fact]
         public void SessionMistakesAreRefused()
         {
             Assert.Throws<ELRARIOValidateException>(() => Manager.RegisterSessionServer(new ChatClient()));

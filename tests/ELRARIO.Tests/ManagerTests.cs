@@ -130,6 +130,8 @@ namespace ELRARIO.Tests
         [Fact]
         public void LoggingSettingsReachTheLogger()
         {
+            string logFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ComPF", "ELRARIO", "Logs", "elrario-test.log");
+            if (File.Exists(logFile)) File.Delete(logFile);
             Manager.DebugLevelMin = ELRARIOLoggingLevel.Debug;
             Manager.DebugLevelMax = ELRARIOLoggingLevel.Error;
             Manager.RollerLevelMin = ELRARIOLoggingLevel.Warn;
@@ -142,6 +144,8 @@ namespace ELRARIO.Tests
             Assert.Equal(ELRARIOLoggingLevel.Warn, Manager.RollerLevelMin);
             Assert.Equal(ELRARIOLoggingLevel.Fatal, Manager.RollerLevelMax);
             Assert.Equal("elrario-test.log", Manager.LogFileName);
+            // The roller writes to the new file from now on.
+            Assert.True(File.Exists(logFile));
         }
     }
 }

@@ -275,6 +275,9 @@ namespace QuaneRia.MD2
                 {
                 }
             }
+            // The page is read; the reader, its stream and the response's connection are released.
+            reader.Close();
+            webResponse.Close();
         }
 		#region IEnumerable Members
 

@@ -310,7 +310,9 @@ namespace QuaneRia.MD2
 
                     foreach (ConnectionInfo ci in pendingConnections_)
                     {
-                        if (ci.DueTime <= Environment.TickCount)
+                        // Compared as a difference, so an entry stays due when TickCount
+                        // wraps past int.MaxValue.
+                        if (unchecked((int)(Environment.TickCount - ci.DueTime)) >= 0)
                         {
                             tmpList.Add(ci);
                         }

@@ -149,9 +149,10 @@ namespace QuaneRia.MD2
 			// a null lookup, and the call then fails with NullReferenceException.
 			SecurityListenerImpl sli = (SecurityListenerImpl) MD2.GetInstance(listener);
 			MD2.RemoveInstance(listener);
-			// The MD2 entry is removed before the native removal, so the adapter is reachable only
-			// through the local variable during this call.
+			// The MD2 entry is removed before the native removal, so the adapter is kept alive
+			// through the local variable until the call returns.
 			MH_Security_removeListener(this, sli.GetNativeListener(), closeIfLast ? 1 : 0);
+			GC.KeepAlive(sli);
 		}
 		#endregion 
 

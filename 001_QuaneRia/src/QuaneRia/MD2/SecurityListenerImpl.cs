@@ -21,7 +21,7 @@ namespace QuaneRia.MD2
         private delegate void NewStateDelegate(IntPtr listener, IntPtr security, IntPtr oldStatus, IntPtr newStatus);
         private delegate int RefDelegate(IntPtr obj);
 
-        private delegate void SecurityDroppedDelegate(IntPtr listener, IntPtr security, DropType type, string reason);
+        private delegate void SecurityDroppedDelegate(IntPtr listener, IntPtr security, DropType type, [MarshalAs(UnmanagedType.LPWStr)] string reason);
 
         private delegate void UpdateDelegate(IntPtr listener, IntPtr security, IntPtr message, int isImage);
 

@@ -1328,7 +1328,8 @@ namespace QuaneRia.OTS
         switch (type)
         {
           case RecordType.I8:
-            return this.I8.ToString(InvariantNumericCulture);
+            // The I8 property hands the signed byte over as a char; it is shown as its number.
+            return ((sbyte)this.I8).ToString(InvariantNumericCulture);
           case RecordType.I16:
             return this.I16.ToString(InvariantNumericCulture);
           case RecordType.I32:
@@ -1380,8 +1381,8 @@ namespace QuaneRia.OTS
           case RecordType.I8:
             foreach (var item in this.ArrayDelta.Value.ArrI8)
             {
-              // The signed byte is formatted through a char cast, as in the I8 property.
-              var tmp = (char)item;
+              // The signed byte is formatted as its number, as the other types are.
+              var tmp = item;
               if (sb.Length > 1)
                 sb.Append(',');
               sb.Append(tmp.ToString(InvariantNumericCulture));

@@ -112,6 +112,7 @@ namespace QuaneRia.Utils
                         logger.Error(e.StackTrace);
                     }
                 }
+                result.AddTable(remappedTable);
             }
             return result;
         }

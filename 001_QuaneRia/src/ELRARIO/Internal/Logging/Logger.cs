@@ -264,13 +264,14 @@ namespace ELRARIO.Internal.Logging
             get
             {
                // Strips the directory prefix to give back just the file name set through the
-               // attributes.
-               return this.rollerAppender.File.Replace(constRollerDir,string.Empty);
+               // attributes. The active appender holds the full form of the path.
+               return this.rollerAppender.File.Replace(Path.GetFullPath(constRollerDir),string.Empty);
             }
             set
             {
-                // Only the File property changes here; ActivateOptions is not called again.
+                // The appender is activated again, so it closes the old file and writes to the new.
                 this.rollerAppender.File = constRollerDir + value;
+                this.rollerAppender.ActivateOptions();
             }
         }
 
@@ -351,8 +352,7 @@ namespace ELRARIO.Internal.Logging
         #region --GetLevel--
 
         /// <summary>
-        /// Reverse mapping. Severe has no branch, so a Severe filter level reads back as
-        /// NotChanged, as does null or any unlisted level.
+        /// Reverse mapping. Null or any unlisted level reads back as NotChanged.
         /// </summary>
         private ELRARIOLoggingLevel GetLevel(log4net.Core.Level level)
         {
@@ -419,6 +419,10 @@ namespace ELRARIO.Internal.Logging
             else if (level == log4net.Core.Level.Warn)
             {
                 return ELRARIOLoggingLevel.Warn;
+            }
+            else if (level == log4net.Core.Level.Severe)
+            {
+                return ELRARIOLoggingLevel.Severe;
             }
            
             return ELRARIOLoggingLevel.NotChanged;

@@ -48,8 +48,9 @@ namespace QuaneRia.MD2.Files
             // The file we are going to work with.
             string file = token.fullPath();
 
-            // Chunk 0 starts the transfer over, so any leftover file is deleted before writing.
-            if(chunkNum == 0 && File.Exists(file)) 
+            // Chunk 0 starts the transfer, so any leftover file is deleted before writing. A
+            // repeated chunk 0, after the transfer has moved on, is rejected below instead.
+            if(chunkNum == 0 && latestChunk == 0 && File.Exists(file)) 
             {
                 File.Delete(file);
             }
@@ -74,6 +75,8 @@ namespace QuaneRia.MD2.Files
             catch (IOException e)
             {
                 logger.Error("Write Error", e);
+                // The chunk is not counted; the sender is asked to send it again.
+                return latestChunk * -1 - 1;
             }
             finally
             {

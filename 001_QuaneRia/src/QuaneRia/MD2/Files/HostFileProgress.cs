@@ -166,8 +166,13 @@ namespace QuaneRia.MD2.Files
             // Command 0 means the receiver has the whole file, so the transfer is deregistered.
             if (command == 0) {
 		listener.fileSent();
-                fileProgresses.Remove(requestId);
-                recepientClient.removeRequestId(requestId);
+                syncEx.Enter();
+                try {
+                    fileProgresses.Remove(requestId);
+                    recepientClient.removeRequestId(requestId);
+                } finally {
+                    syncEx.Exit();
+                }
                 return;
             }
             // Negative commands use FileProgress's -(n + 1) resend code. Positive commands are the
@@ -182,7 +187,14 @@ namespace QuaneRia.MD2.Files
                 sendChunk(command);
             } catch (IOException e) {
                 logger.Error("Error while processing arriving message", e);
-                listener.fileSent();
+                listener.error(e.Message);
+                syncEx.Enter();
+                try {
+                    fileProgresses.Remove(requestId);
+                    recepientClient.removeRequestId(requestId);
+                } finally {
+                    syncEx.Exit();
+                }
             }
         }
     }

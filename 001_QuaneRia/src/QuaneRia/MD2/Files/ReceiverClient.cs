@@ -46,6 +46,10 @@ namespace QuaneRia.MD2.Files
 
             client = new Client(endpointURI, Transport.Base.defaultSeriveName, this);
 
+            // The database has to exist before start(), because initialize builds the services
+            // from it.
+            init();
+
             thisMonitor.Enter();
             try
             {
@@ -99,6 +103,7 @@ namespace QuaneRia.MD2.Files
 
             if (!started.Value)
             {
+                client.stop();
                 throw new Exception("Can't connect");
             }
         }

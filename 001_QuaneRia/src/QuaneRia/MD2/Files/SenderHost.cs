@@ -179,10 +179,15 @@ namespace QuaneRia.MD2.Files {
         public void TransportLost(ClientId client) {
             // Every request still tracked for this client is abandoned, so its listeners are
             // dropped before the transport listener is told.
-            List<long> requestIds = client.getRequestIds();
-            foreach (long i in requestIds) {
-                metaSendingProgressListeners.Remove(i);
-                fileProgresses.Remove(i);
+            syncEx.Enter();
+            try {
+                List<long> requestIds = client.getRequestIds();
+                foreach (long i in requestIds) {
+                    metaSendingProgressListeners.Remove(i);
+                    fileProgresses.Remove(i);
+                }
+            } finally {
+                syncEx.Exit();
             }
             if (transportListener != null)
                 transportListener.transportLost(client);

@@ -415,12 +415,14 @@ namespace QuaneRia.MD2.Transport
 
                 this.transportDb = db;
 
-                // Any exception from remapping or initialize is swallowed. The caller then gets
-                // whatever transportDb held before, which may be null.
+                // Any exception from remapping or initialize is logged and passed on to the
+                // caller.
                 initialize(uri, serviceName, this, false);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                logger.Error(ex.ToString());
+                throw;
             }
 
             return transportDb;

@@ -57,8 +57,10 @@ namespace QuaneRia.MD2.Transport {
             this.listener = listener;
             this.uri = uri;
 
-            hostInstrumentName = "HOST_" + getUniqueName();
-            clientInstrumentName = "CLIENT_" + getUniqueName();
+            // Both instrument names come from the supplied unique id.
+            this.uniqueId = uniqueId;
+            hostInstrumentName = "HOST_" + uniqueId;
+            clientInstrumentName = "CLIENT_" + uniqueId;
             this.serviceName = serviceName;
             clientDispatcher = new ClientDispatcher(this, tasks, listener);
 

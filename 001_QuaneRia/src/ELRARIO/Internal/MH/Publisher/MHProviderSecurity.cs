@@ -87,13 +87,15 @@ namespace ELRARIO.Internal.MH.Publisher
         internal void SendMessage(byte[] properties, byte[] values)
         {
             QuaneRia.OTS.Message msg = null;
+            QuaneRia.MD2.PublisherSecurity target = null;
 
             // Only the null check and the conversion run under the monitor; the update is sent
-            // after the monitor is released.
+            // after the monitor is released, through the handle read under it.
             monitor.Enter();
             try
             {
-                if (security != null)
+                target = security;
+                if (target != null)
                 {
                     msg = msgConverter.GetMessage(properties, values);
                 }
@@ -106,7 +108,7 @@ namespace ELRARIO.Internal.MH.Publisher
             // sent.
             if (msg != null)
             {
-                security.Update(msg, false);
+                target.Update(msg, false);
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using QuaneRia.OTS;
 using QuaneRia.MD2.Session;
@@ -21,10 +22,11 @@ namespace ELRARIO.Internal.MH.Server
 
         /// <summary>
         /// The two maps are kept as inverses: session to connection, and client ID to session. Both
-        /// are added and removed together.
+        /// are added and removed together. The session thread and the application's sends use them
+        /// at once, so each is a concurrent map.
         /// </summary>
-        private Dictionary<SessionId, ServerConnection> clientIDs = new Dictionary<SessionId, ServerConnection>();
-        private Dictionary<string, SessionId> sessionIDs = new Dictionary<string, SessionId>();
+        private IDictionary<SessionId, ServerConnection> clientIDs = new ConcurrentDictionary<SessionId, ServerConnection>();
+        private IDictionary<string, SessionId> sessionIDs = new ConcurrentDictionary<string, SessionId>();
 
         internal MHServerListener(RefererenceWrapper reference, Validation.CSSA.ServerValidationStorage storage, Logging.Logger log)
         {

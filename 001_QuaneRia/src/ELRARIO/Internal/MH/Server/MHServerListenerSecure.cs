@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using QuaneRia.MD2.Session;
 using QuaneRia.OTS;
@@ -29,10 +30,11 @@ namespace ELRARIO.Internal.MH.Server
 
 		/// <summary>
 		/// These two maps are kept in step, each session id with the client id of its connection;
-		/// every add or remove touches both.
+		/// every add or remove touches both. The session thread and the application's sends use
+		/// them at once, so each is a concurrent map.
 		/// </summary>
-		private Dictionary<SessionId, ServerConnection> clientIDs = new Dictionary<SessionId,ServerConnection>();
-		private Dictionary<string, SessionId> sessionIDs = new Dictionary<string,SessionId>();
+		private IDictionary<SessionId, ServerConnection> clientIDs = new ConcurrentDictionary<SessionId,ServerConnection>();
+		private IDictionary<string, SessionId> sessionIDs = new ConcurrentDictionary<string,SessionId>();
 
 		internal MHServerListenerSecure(RefererenceWrapper reference, ServerValidationStorage storage, Logger log, bool secure, bool authentication)
 		{

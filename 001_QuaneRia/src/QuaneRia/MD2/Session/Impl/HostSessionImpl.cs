@@ -104,15 +104,17 @@ namespace QuaneRia.MD2.Session.Impl {
             Dictionary<long, SessionResponseHolderImpl> callbacksLost = null;
             callbackMonitor.Enter();
             try {
-                callbacksLost = callbacks;
-                callbacks = new Dictionary<long, SessionResponseHolderImpl>();
+                callbacksLost = new Dictionary<long, SessionResponseHolderImpl>(callbacks);
+                foreach(KeyValuePair<long, SessionResponseHolderImpl> pair in callbacksLost){
+                    if(pair.Value.GetSessionId().GetUserTag().Equals(client.getUserTag())) callbacks.Remove(pair.Key);
+                }
             } finally {
                 callbackMonitor.Exit();
             }
 
             foreach(SessionResponseHolderImpl rspHolder in callbacksLost.Values){
-                // Only holders for the lost client get the error. The whole map is swapped first
-                // so the callbacks run without the lock.
+                // Only holders for the lost client get the error. They leave the map under the
+                // lock, and the callbacks run on a copy without it; other clients' stay pending.
                 bool fromSameHost = rspHolder.GetSessionId().GetUserTag().Equals(client.getUserTag());
                 if(fromSameHost){
                     delayQueue.Remove(rspHolder);
