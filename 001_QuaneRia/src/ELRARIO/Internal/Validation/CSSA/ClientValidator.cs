@@ -31,7 +31,7 @@ namespace ELRARIO.Internal.Validation.CSSA
             ELRARIOClient clientAttribute = null;
 
             // Validate if it's implemented as public
-            if(type.IsNotPublic)
+            if(!type.IsPublic && !type.IsNestedPublic)
             {
                 string message = "The class \"" + type.FullName + "\" must be declared as public";
 				

@@ -29,7 +29,7 @@ namespace ELRARIO.Internal.Validation.CSSA
         {
             ELRARIOServer elrarioServer = null;
 
-            if (type.IsNotPublic)
+            if (!type.IsPublic && !type.IsNestedPublic)
             {
                 string message = "The class \"" + type.FullName + "\" must be declared as public";
                 logger.Get().Fatal(message);

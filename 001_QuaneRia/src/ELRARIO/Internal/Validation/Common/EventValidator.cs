@@ -823,7 +823,7 @@ namespace ELRARIO.Internal.Validation.Common
         {
             ELRARIOData dataAtribute = null;
             
-            if (parameter.IsNotPublic)
+            if (!parameter.IsPublic && !parameter.IsNestedPublic)
             {
                 string exceptionMessage = "The class \"" + parameter.FullName + "\" must be declared as public";
                 logger.Get().Fatal(exceptionMessage);

@@ -38,7 +38,7 @@ namespace ELRARIO.Internal.Validation.Common
 
         internal void ReadValue(object source, BinaryReader data)
         {
-            if (source == null || data == null || this.binaryWriter == null)
+            if (source == null || data == null || this.binaryReader == null)
                 return;
             object value = binaryReader(data);
             if (value == null)
@@ -48,7 +48,7 @@ namespace ELRARIO.Internal.Validation.Common
 
         internal void ReadValue(object source, QuaneRia.OTS.ByteBuffer data)
         {
-            if (source == null || data == null || this.binaryWriter == null)
+            if (source == null || data == null || this.binaryReaderNative == null)
                 return;
             object value = this.binaryReaderNative(data);
             if (value == null)
@@ -69,7 +69,7 @@ namespace ELRARIO.Internal.Validation.Common
 
         internal bool WriteValue(object source, QuaneRia.OTS.ByteBuffer data)
         {
-            if (source == null || data == null || this.binaryWriter == null)
+            if (source == null || data == null || this.binaryWriterNative == null)
                 return false;
             object value = this.getHandler(source);
             if (value == null)

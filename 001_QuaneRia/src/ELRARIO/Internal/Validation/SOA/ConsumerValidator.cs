@@ -29,7 +29,7 @@ namespace ELRARIO.Internal.Validation.SOA
 
             // Reflection-driven consumers must be public classes; this check runs before any
             // attribute is read.
-            if (type.IsNotPublic == true)
+            if (!type.IsPublic && !type.IsNestedPublic)
             {
                 message = "The class \"" + type.FullName + "\" must be declared as public";
                 logger.Get().Fatal(message);

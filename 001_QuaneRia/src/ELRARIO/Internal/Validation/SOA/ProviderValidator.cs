@@ -19,7 +19,7 @@ namespace ELRARIO.Internal.Validation.SOA
         internal ELRARIOProvider ReflectAndValidate(Type type)
         {
             ELRARIOProvider assignedProvider = null;
-            if (type.IsNotPublic == true)
+            if (!type.IsPublic && !type.IsNestedPublic)
             {
                 string exceptionMessage = "The class \"" + type.FullName + "\" must be declared as public";
                 this.logger.Get().Fatal(exceptionMessage);
