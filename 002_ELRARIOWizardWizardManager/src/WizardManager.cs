@@ -23,10 +23,13 @@ namespace ELRARIO.Wizard.WizardManager
             // Created before the dialog so the out parameter is assigned even when the user
             // cancels.
             data = new CSSAData(CSSAWizardType.Client);
-            Internal.Wizard wizard = CreateCSSAWizard(data);
+            // The modal form is disposed once it is closed; its pages have filled data.
+            DialogResult result;
+            using (Internal.Wizard wizard = CreateCSSAWizard(data))
+                result = wizard.ShowDialog();
             // Any result other than OK, including closing the window, returns false and leaves
             // replacementsDictionary unchanged.
-            if (wizard.ShowDialog() != DialogResult.OK)
+            if (result != DialogResult.OK)
             {
                 return false;
             }
@@ -40,8 +43,10 @@ namespace ELRARIO.Wizard.WizardManager
             out CSSAData data)
         {
             data = new CSSAData(CSSAWizardType.Server);
-            Internal.Wizard wizard = CreateCSSAWizard(data);
-            if (wizard.ShowDialog() != DialogResult.OK)
+            DialogResult result;
+            using (Internal.Wizard wizard = CreateCSSAWizard(data))
+                result = wizard.ShowDialog();
+            if (result != DialogResult.OK)
             {
                 return false;
             }
@@ -53,8 +58,10 @@ namespace ELRARIO.Wizard.WizardManager
             out CSSAData data)
         {
             data = new CSSAData(CSSAWizardType.Both);
-            Internal.Wizard wizard = CreateCSSAWizard(data);
-            if (wizard.ShowDialog() != DialogResult.OK)
+            DialogResult result;
+            using (Internal.Wizard wizard = CreateCSSAWizard(data))
+                result = wizard.ShowDialog();
+            if (result != DialogResult.OK)
             {
                 return false;
             }
@@ -68,8 +75,10 @@ namespace ELRARIO.Wizard.WizardManager
             data = new SOAData();
             // The SOAData argument selects the SOA overload, which builds topic and connection
             // pages instead of security and authentication.
-            Internal.Wizard wizard = CreateCSSAWizard(data);
-            if (wizard.ShowDialog() != DialogResult.OK)
+            DialogResult result;
+            using (Internal.Wizard wizard = CreateCSSAWizard(data))
+                result = wizard.ShowDialog();
+            if (result != DialogResult.OK)
             {
                 return false;
             }

@@ -165,7 +165,7 @@ namespace WizardManager.Tests
                 .Next(w =>
                 {
                     D.Check(w, "cbFeedUseDefaults", false);
-                    D.Type(w, "tbFeedAdapterPath", "/opt/adapter.so");
+                    D.Type(w, "tbFeedAdapterPath", @"C:\adapters\feed.dll");
                     D.Check(w, "cbIntervalsUseDefaults", false);
                     D.Type(w, "tbIntervalReconnect", "1500");
                     D.Type(w, "tbIntervalResuscription", "2500");
@@ -178,7 +178,7 @@ namespace WizardManager.Tests
             AssertCommon2(replacements["//$providermainfuncattributes$"]);
             Assert.Contains("Prices", replacements["//$soaeventattributes$"]);
             Assert.Equal("Prices", data.TopicName.Value);
-            Assert.Equal("/opt/adapter.so", data.PathAdapter);
+            Assert.Equal(@"C:\adapters\feed.dll", data.PathAdapter);
             Assert.Equal(1500, data.ReconnectionInterval);
             Assert.Equal(2500, data.ResubscriptionInterval);
             Assert.Equal(new[] { "price", "symbol" }, data.DataMessage.Data.Select(d => d.DataName));
@@ -186,7 +186,8 @@ namespace WizardManager.Tests
 
         private static void AssertCommon2(string main)
         {
-            Assert.Contains("/opt/adapter.so", main);
+            // The generated literal escapes the path's backslashes.
+            Assert.Contains("ELRARIOFeedAdapterPath = \"C:\\\\adapters\\\\feed.dll\"", main);
             Assert.Contains("1500", main);
             Assert.Contains("2500", main);
             Assert.Contains("ELRARIOLockType.Native", main);
@@ -226,6 +227,28 @@ namespace WizardManager.Tests
             Assert.Equal("hidden", data.Password.Value);
             Assert.Equal(new[] { "qty" }, data.DataMessage.Data.Select(d => d.DataName));
             Assert.Single(Regex.Matches(replacements["//$messageproperties$"], "public int qty;").Cast<Match>());
+        }
+
+        [Fact]
+        public void TickingDefaultKeysReplacesLoadedKeys()
+        {
+            CSSAData saved = new CSSAData(CSSAWizardType.Both);
+            saved.SetSecure(true);
+            saved.SetKeys("0A1B-2C3D", true, "4E5F-6A7B", false);
+            Assert.True(FileManager.DumpToFile(settings, saved));
+
+            CSSAData data = null;
+            WizardDriver driver = new WizardDriver()
+                .Next(w => { D.Check(w, "cbUseFromFile", true); D.Type(w, "tbFilePath", settings); })
+                .Click("btnNext")
+                .Next(w => D.Check(w, "cbUseDefaults", true))
+                .Click("btnNext").Click("btnNext").Click("btnNext").Click("btnFinish");
+            Assert.True(driver.Run(() => Wizards.ShowCSSAWizard(replacements, out data)));
+
+            Assert.Equal(ModeType.Secure, data.Mode);
+            Assert.Equal(string.Empty, data.ClientKey.Value);
+            Assert.Equal(string.Empty, data.ServerKey.Value);
+            Assert.DoesNotContain("0A1B-2C3D", replacements["//$clientconstructor$"]);
         }
 
         [Fact]

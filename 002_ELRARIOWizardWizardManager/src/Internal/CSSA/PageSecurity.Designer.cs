@@ -197,6 +197,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
             // comboKeySize
             // 
             this.comboKeySize.Enabled = false;
+            this.comboKeySize.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.comboKeySize.FormattingEnabled = true;
             this.comboKeySize.Location = new System.Drawing.Point(394, 71);
             this.comboKeySize.Name = "comboKeySize";

@@ -127,11 +127,15 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
 
             this.dataCSSA.SetSecure(this.rbSecure.Checked);
 
-            // Keys are written only for secure mode with default keys off. Otherwise the stored
-            // keys are left unchanged.
+            // Keys are written only for secure mode: the boxes' keys with default keys off, and the
+            // default (empty) keys with them on. Otherwise the stored keys are left unchanged.
             if (this.rbSecure.Checked && !this.cbUseDefaults.Checked)
             {
                 this.dataCSSA.SetKeys(this.tbClientKey.Text, this.cbClientKeyIsProperty.Checked, this.tbServerKey.Text, this.cbServerKeyIsProperty.Checked);
+            }
+            else if (this.rbSecure.Checked)
+            {
+                this.dataCSSA.SetKeys(string.Empty, false, string.Empty, false);
             }
         }
         #endregion
@@ -227,8 +231,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
             }
             catch
             {
-                // Any failure here leaves both key boxes as they were, and the user sees no
-                // message.
+                // Any failure here leaves both key boxes as they were, and the user is told.
+                MessageBox.Show("Error while trying to generate the keys.", "Keys not generated.");
                 return;
             }
             

@@ -17,7 +17,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIORollerLevelMax = ELRARIO.Attributes.Common.ELRARIOLoggingLevel.{data.RollingMax}";
 
             // A null or empty rolling file name falls back to the caller's safeLogFileName. Either
-            // branch closes the attribute with ")]" and a newline.
+            // branch closes the attribute with ")]" and a newline. The name's backslashes and
+            // quotes are escaped for the string literal.
             if (String.IsNullOrEmpty(data.RollingFileName))
             {
                 newContent += $@"," + Environment.NewLine; 
@@ -26,7 +27,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             else
             {
                 newContent += $@"," + Environment.NewLine;
-                newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIOLogFileName = \"{data.RollingFileName}\")]" + Environment.NewLine;
+                newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIOLogFileName = \"{data.RollingFileName.Replace("\\", "\\\\").Replace("\"", "\\\"")}\")]" + Environment.NewLine;
             }
 
             return newContent;

@@ -187,13 +187,15 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
 
 		private void BtnBrowse_Click(object sender, EventArgs e)
 		{
-			OpenFileDialog dlg = new OpenFileDialog();
-			// Cancelling the dialog keeps the previous path.
-			if (dlg.ShowDialog() != DialogResult.OK) {
-				return;
-			}
+			using (OpenFileDialog dlg = new OpenFileDialog())
+			{
+				// Cancelling the dialog keeps the previous path.
+				if (dlg.ShowDialog() != DialogResult.OK) {
+					return;
+				}
 
-			tbFilePath.Text = dlg.FileName;
+				tbFilePath.Text = dlg.FileName;
+			}
 		}
 	}
 }

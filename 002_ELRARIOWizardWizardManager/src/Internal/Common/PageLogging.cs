@@ -96,7 +96,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // them would overwrite the saved values.
             if (!firstShown)
                 return;
-            // Each cast needs a selected item in its box.
+            // Each cast needs a selected item in its box; the boxes take no typed text.
             dataLogging.SetDebugLevels((LoggingLevel)cbDebugMin.SelectedItem, (LoggingLevel)cbDebugMax.SelectedItem);
             dataLogging.SerRollingLevels((LoggingLevel)cbRollingMin.SelectedItem, (LoggingLevel)cbRollingMax.SelectedItem, tbFileName.Text);
         }

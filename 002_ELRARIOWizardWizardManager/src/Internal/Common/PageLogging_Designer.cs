@@ -78,6 +78,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // 
             // cbRollingMax
             // 
+            this.cbRollingMax.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbRollingMax.FormattingEnabled = true;
             this.cbRollingMax.Location = new System.Drawing.Point(168, 333);
             this.cbRollingMax.Margin = new System.Windows.Forms.Padding(10);
@@ -97,6 +98,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // 
             // cbRollingMin
             // 
+            this.cbRollingMin.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbRollingMin.FormattingEnabled = true;
             this.cbRollingMin.Location = new System.Drawing.Point(168, 279);
             this.cbRollingMin.Margin = new System.Windows.Forms.Padding(10);
@@ -116,6 +118,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // 
             // cbDebugMax
             // 
+            this.cbDebugMax.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbDebugMax.FormattingEnabled = true;
             this.cbDebugMax.Location = new System.Drawing.Point(168, 159);
             this.cbDebugMax.Margin = new System.Windows.Forms.Padding(10);
@@ -145,6 +148,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // 
             // cbDebugMin
             // 
+            this.cbDebugMin.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
             this.cbDebugMin.FormattingEnabled = true;
             this.cbDebugMin.Location = new System.Drawing.Point(168, 92);
             this.cbDebugMin.Margin = new System.Windows.Forms.Padding(10);
