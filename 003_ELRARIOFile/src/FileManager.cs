@@ -28,10 +28,16 @@ namespace ELRARIOFile
                 return false;
             }
 
-            data.ToStream(writer);
-
-            writer.Close();
-            stream.Close();
+            // The file is closed even when a write fails.
+            try
+            {
+                data.ToStream(writer);
+            }
+            finally
+            {
+                writer.Close();
+                stream.Close();
+            }
             return true;
         }
 
@@ -53,10 +59,16 @@ namespace ELRARIOFile
                 return false;
             }
 
-            data.ToStream(writer);
-
-            writer.Close();
-            stream.Close();
+            // The file is closed even when a write fails.
+            try
+            {
+                data.ToStream(writer);
+            }
+            finally
+            {
+                writer.Close();
+                stream.Close();
+            }
             return true;
         }
 

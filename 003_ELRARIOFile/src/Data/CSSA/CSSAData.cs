@@ -164,19 +164,22 @@ namespace ELRARIOFile.Data.CSSA
             catch { return false; }
             // Null results are checked only after all sections are read, because a later read
             // usually fails anyway once the stream is out of step.
-            clientKey = PropertyItem.FromStream(reader);
-            serverKey = PropertyItem.FromStream(reader);
-            username = PropertyItem.FromStream(reader);
-            password = PropertyItem.FromStream(reader);
-            // If any of these return false, the key and credential fields may already be null, so
-            // the object must not be reused after a failed load.
+            PropertyItem client = PropertyItem.FromStream(reader);
+            PropertyItem server = PropertyItem.FromStream(reader);
+            PropertyItem user = PropertyItem.FromStream(reader);
+            PropertyItem pass = PropertyItem.FromStream(reader);
+            // If any of these return false, the key and credential fields keep what they held.
             if (!dataSync.FromStream(reader)) return false;
             if (!dataLogging.FromStream(reader)) return false;
             if (!dataService.FromStream(reader)) return false;
             if (!dataMessage.FromStream(reader)) return false;
 
-            if (clientKey == null || serverKey == null || username == null || password == null)
+            if (client == null || server == null || user == null || pass == null)
                 return false;
+            clientKey = client;
+            serverKey = server;
+            username = user;
+            password = pass;
 
             return true;
         }

@@ -38,10 +38,13 @@ namespace ELRARIOFile.Data.Common
         /// </summary>
         internal bool FromStream(System.IO.BinaryReader reader)
         {
-            serviceName = PropertyItem.FromStream(reader);
-            serviceURL = PropertyItem.FromStream(reader);
+            // A section that can't be read keeps the items there were.
+            PropertyItem name = PropertyItem.FromStream(reader);
+            PropertyItem url = PropertyItem.FromStream(reader);
 
-            if (serviceName == null || serviceURL == null) return false;
+            if (name == null || url == null) return false;
+            serviceName = name;
+            serviceURL = url;
             return true;
         }
     }

@@ -109,7 +109,7 @@ namespace ELRARIOFile.Data.SOA
         }
 
         /// <summary>
-        /// On failure, fields read so far stay overwritten, and the topic may be left null.
+        /// On failure, fields read so far stay overwritten; the topic is kept unless it was read.
         /// </summary>
         internal bool FromStream(BinaryReader reader)
         {
@@ -125,13 +125,14 @@ namespace ELRARIOFile.Data.SOA
 
             // The null topic is checked last, so a missing topic is only reported after the
             // remaining sections have been read.
-            topicName = PropertyItem.FromStream(reader);
+            PropertyItem topic = PropertyItem.FromStream(reader);
             if (!dataSync.FromStream(reader)) return false;
             if (!dataLogging.FromStream(reader)) return false;
             if (!dataService.FromStream(reader)) return false;
             if (!dataMessage.FromStream(reader)) return false;
 
-            if (topicName == null) return false;
+            if (topic == null) return false;
+            topicName = topic;
 
             return true;
         }
