@@ -17,8 +17,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIORollerLevelMax = ELRARIO.Attributes.Common.ELRARIOLoggingLevel.{data.RollingMax}";
 
             // A null or empty rolling file name falls back to the caller's safeLogFileName. Either
-            // branch closes the attribute with ")]" and a newline. The name's backslashes and
-            // quotes are escaped for the string literal.
+            // branch closes the attribute with ")]" and a newline. The name is escaped for the
+            // string literal.
             if (String.IsNullOrEmpty(data.RollingFileName))
             {
                 newContent += $@"," + Environment.NewLine; 
@@ -27,10 +27,19 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             else
             {
                 newContent += $@"," + Environment.NewLine;
-                newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIOLogFileName = \"{data.RollingFileName.Replace("\\", "\\\\").Replace("\"", "\\\"")}\")]" + Environment.NewLine;
+                newContent += $"\t\t\t\t\t\t\t\t\t\t\tELRARIOLogFileName = \"{EscapeLiteral(data.RollingFileName)}\")]" + Environment.NewLine;
             }
 
             return newContent;
+        }
+
+        /// <summary>
+        /// Escapes backslashes and quotes, so a value such as a Windows path reads the same inside a
+        /// generated string literal.
+        /// </summary>
+        internal static string EscapeLiteral(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
         }
 
         internal static string GenerateSynchronizationAttributes(ELRARIOFile.Data.Common.SynchronizationData data)

@@ -39,8 +39,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
 
                 soaConnnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOReconnectInterval = " + data.ReconnectionInterval + ", " : string.Empty;
                 soaConnnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOResubscriptionInterval = " + data.ResubscriptionInterval + ", " : string.Empty;
-                // The path's backslashes and quotes are escaped for the string literal.
-                soaConnnectionAttribute += !data.UseDefaultAdapter ? "ELRARIOFeedAdapterPath = \"" + data.PathAdapter.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\", " : string.Empty;
+                // The path is escaped for the string literal.
+                soaConnnectionAttribute += !data.UseDefaultAdapter ? "ELRARIOFeedAdapterPath = \"" + Common.CommonReplacementManager.EscapeLiteral(data.PathAdapter) + "\", " : string.Empty;
                 // Every clause above ends with ", ", and the condition guarantees at least one was
                 // added, so dropping the last two characters removes only the trailing separator.
                 // Example: with custom timeouts only, the result is "ELRARIOReconnectInterval = 5,

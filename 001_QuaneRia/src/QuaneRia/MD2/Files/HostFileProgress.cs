@@ -166,13 +166,7 @@ namespace QuaneRia.MD2.Files
             // Command 0 means the receiver has the whole file, so the transfer is deregistered.
             if (command == 0) {
 		listener.fileSent();
-                syncEx.Enter();
-                try {
-                    fileProgresses.Remove(requestId);
-                    recepientClient.removeRequestId(requestId);
-                } finally {
-                    syncEx.Exit();
-                }
+                deregister();
                 return;
             }
             // Negative commands use FileProgress's -(n + 1) resend code. Positive commands are the
@@ -188,13 +182,18 @@ namespace QuaneRia.MD2.Files
             } catch (IOException e) {
                 logger.Error("Error while processing arriving message", e);
                 listener.error(e.Message);
-                syncEx.Enter();
-                try {
-                    fileProgresses.Remove(requestId);
-                    recepientClient.removeRequestId(requestId);
-                } finally {
-                    syncEx.Exit();
-                }
+                deregister();
+            }
+        }
+
+        // The transfer leaves the shared maps under syncEx, as SendHeader entered them.
+        private void deregister() {
+            syncEx.Enter();
+            try {
+                fileProgresses.Remove(requestId);
+                recepientClient.removeRequestId(requestId);
+            } finally {
+                syncEx.Exit();
             }
         }
     }
