@@ -23,7 +23,7 @@ namespace ELRARIOFile.Tests
         {
             sync.SetType(true);
             logging.SetDebugLevels(LoggingLevel.Debug, LoggingLevel.Error);
-            logging.SerRollingLevels(LoggingLevel.Trace, LoggingLevel.Critical, "roll.log");
+            logging.SetRollingLevels(LoggingLevel.Trace, LoggingLevel.Critical, "roll.log");
             service.SetServiceAndURL("Quotes", false, "ServiceUrl", true);
             message.Add("Price", "price", "double", true);
             message.Add("Symbol", "symbol", "string", false);

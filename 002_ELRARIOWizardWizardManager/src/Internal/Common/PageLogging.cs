@@ -98,7 +98,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
                 return;
             // Each cast needs a selected item in its box; the boxes take no typed text.
             dataLogging.SetDebugLevels((LoggingLevel)cbDebugMin.SelectedItem, (LoggingLevel)cbDebugMax.SelectedItem);
-            dataLogging.SerRollingLevels((LoggingLevel)cbRollingMin.SelectedItem, (LoggingLevel)cbRollingMax.SelectedItem, tbFileName.Text);
+            dataLogging.SetRollingLevels((LoggingLevel)cbRollingMin.SelectedItem, (LoggingLevel)cbRollingMax.SelectedItem, tbFileName.Text);
         }
     }
 }

@@ -3,13 +3,10 @@ using System;
 namespace ELRARIOFile.Data.CSSA
 {
     /// <summary>
-    /// Defines the Wizard Type we want to show.
+    /// Defines the Wizard Type we want to show. Not part of the file format; only kept in memory.
     /// </summary>
     public enum CSSAWizardType
     {
-        /// <summary>
-        /// Not part of the file format; only kept in memory.
-        /// </summary>
         Client,
         Server,
         Both

@@ -48,7 +48,7 @@ namespace ELRARIOFile.Data.Common
         /// <summary>
         /// Also stores the rolling file name, which must be non-null for ToStream to succeed.
         /// </summary>
-        public void SerRollingLevels(LoggingLevel min, LoggingLevel max, string fileName)
+        public void SetRollingLevels(LoggingLevel min, LoggingLevel max, string fileName)
         {
             rollingMin = min;
             rollingMax = max;

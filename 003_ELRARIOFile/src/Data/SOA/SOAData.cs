@@ -11,7 +11,7 @@ namespace ELRARIOFile.Data.SOA
     {
         private PropertyItem topicName = new PropertyItem(string.Empty, false);
         private bool useDefaultAdapter = true;
-        private string pathAddapter = string.Empty;
+        private string pathAdapter = string.Empty;
         private bool useDefaultTimeOuts = true;
         private long reconnectionInterval;
         private long resubscriptionInterval;
@@ -32,7 +32,7 @@ namespace ELRARIOFile.Data.SOA
 
         public string PathAdapter
         {
-            get { return pathAddapter; }
+            get { return pathAdapter; }
         }
 
         public bool UseDefaultTimeOuts
@@ -73,7 +73,7 @@ namespace ELRARIOFile.Data.SOA
         public void SetFeedAdapter(bool useDefault, string feedAdapter)
         {
             useDefaultAdapter = useDefault;
-            pathAddapter = feedAdapter;
+            pathAdapter = feedAdapter;
         }
 
         public void SetIntervals(bool useDefault, long reconInterval, long resubInterval)
@@ -95,7 +95,7 @@ namespace ELRARIOFile.Data.SOA
         internal void ToStream(BinaryWriter writer)
         {
             writer.Write(useDefaultAdapter);
-            writer.Write(pathAddapter);
+            writer.Write(pathAdapter);
             writer.Write(useDefaultTimeOuts);
             // Intervals are stored as 64-bit values with no unit or range check; they are saved
             // even when useDefaultTimeOuts is true.
@@ -116,7 +116,7 @@ namespace ELRARIOFile.Data.SOA
             try
             {
                 useDefaultAdapter = reader.ReadBoolean();
-                pathAddapter = reader.ReadString();
+                pathAdapter = reader.ReadString();
                 useDefaultTimeOuts = reader.ReadBoolean();
                 reconnectionInterval = reader.ReadInt64();
                 resubscriptionInterval = reader.ReadInt64();
