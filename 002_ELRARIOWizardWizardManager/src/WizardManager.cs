@@ -73,10 +73,10 @@ namespace ELRARIO.Wizard.WizardManager
             out SOAData data)
         {
             data = new SOAData();
-            // The SOAData argument selects the SOA overload, which builds topic and connection
-            // pages instead of security and authentication.
+            // The SOA wizard has topic and connection pages instead of security and
+            // authentication.
             DialogResult result;
-            using (Internal.Wizard wizard = CreateCSSAWizard(data))
+            using (Internal.Wizard wizard = CreateSOAWizard(data))
                 result = wizard.ShowDialog();
             if (result != DialogResult.OK)
             {
@@ -119,7 +119,7 @@ namespace ELRARIO.Wizard.WizardManager
             return wizard;
         }
 
-        private static Internal.Wizard CreateCSSAWizard(SOAData data)
+        private static Internal.Wizard CreateSOAWizard(SOAData data)
         {
             Internal.Wizard wizard = new Internal.Wizard();
 

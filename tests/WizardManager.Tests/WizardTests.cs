@@ -168,7 +168,7 @@ namespace WizardManager.Tests
                     D.Type(w, "tbFeedAdapterPath", @"C:\adapters\feed.dll");
                     D.Check(w, "cbIntervalsUseDefaults", false);
                     D.Type(w, "tbIntervalReconnect", "1500");
-                    D.Type(w, "tbIntervalResuscription", "2500");
+                    D.Type(w, "tbIntervalResubscription", "2500");
                 }));
             Assert.True(driver.Run(() => Wizards.ShowSOAWizard(replacements, out data)));
 

@@ -21,7 +21,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
             replacementsDictionary.Add("//$clientclasstributes$", GenerateClientClassAttributes(data));
             replacementsDictionary.Add("//$clientconstructor$", GenerateClientConstructor(data));
             replacementsDictionary.Add("//$clientproperties$", GenerateClientProperties(data));
-            replacementsDictionary.Add("//$clientconestablishedfunc$", GenerateClientConnectionEshtablishedFunctionBody(data));
+            replacementsDictionary.Add("//$clientconestablishedfunc$", GenerateClientConnectionEstablishedFunctionBody(data));
             replacementsDictionary.Add("//$messageproperties$", CommonReplacementManager.GenerateMessageProperties(data.DataMessage));
         }
         
@@ -49,7 +49,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
             replacementsDictionary.Add("//$clientclasstributes$", GenerateClientClassAttributes(data));
             replacementsDictionary.Add("//$clientconstructor$", GenerateClientConstructor(data));
             replacementsDictionary.Add("//$clientproperties$", GenerateClientProperties(data));
-            replacementsDictionary.Add("//$clientconestablishedfunc$", GenerateClientConnectionEshtablishedFunctionBody(data));
+            replacementsDictionary.Add("//$clientconestablishedfunc$", GenerateClientConnectionEstablishedFunctionBody(data));
             replacementsDictionary.Add("//$servermainfuncattributes$", GenerateMainFunctionAttributes(data, "Server.log"));
             replacementsDictionary.Add("//$servernewevents$", GenerateServerNewEvents(data));
             replacementsDictionary.Add("//$servernewfunctions$", GenerateServerNewFunctions(data));
@@ -79,7 +79,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         #region Client
 
         /// <summary>
-        /// Any mode other than Open and Encryption gets the Authentication delegate and event. The
+        /// Any mode other than NonSecure and Secure gets the Authentication delegate and event. The
         /// client constructor subscribes to this event in the authentication modes, so these mode
         /// checks must stay in step with it.
         /// </summary>
@@ -254,7 +254,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
         /// success, so this body stays empty. In every other mode the connection counts as
         /// established straight away.
         /// </summary>
-        private static string GenerateClientConnectionEshtablishedFunctionBody(CSSAData data)
+        private static string GenerateClientConnectionEstablishedFunctionBody(CSSAData data)
         {
             if(data.Mode == ModeType.NonSecureAuthentication || data.Mode == ModeType.SecureAuthentication)
             {

@@ -34,12 +34,12 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             this.cbFeedUseDefaults = new System.Windows.Forms.CheckBox();
             this.pbFeedAdapter = new System.Windows.Forms.PictureBox();
             this.gbIntervals = new System.Windows.Forms.GroupBox();
-            this.lblIntervalResuscription = new System.Windows.Forms.Label();
+            this.lblIntervalResubscription = new System.Windows.Forms.Label();
             this.tbIntervalReconnect = new System.Windows.Forms.TextBox();
             this.lblIntervalReconnect = new System.Windows.Forms.Label();
             this.cbIntervalsUseDefaults = new System.Windows.Forms.CheckBox();
             this.pbIntervals = new System.Windows.Forms.PictureBox();
-            this.tbIntervalResuscription = new System.Windows.Forms.TextBox();
+            this.tbIntervalResubscription = new System.Windows.Forms.TextBox();
             this.gbFeedAdapter.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pbFeedAdapter)).BeginInit();
             this.gbIntervals.SuspendLayout();
@@ -115,8 +115,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             // 
             // gbIntervals
             // 
-            this.gbIntervals.Controls.Add(this.tbIntervalResuscription);
-            this.gbIntervals.Controls.Add(this.lblIntervalResuscription);
+            this.gbIntervals.Controls.Add(this.tbIntervalResubscription);
+            this.gbIntervals.Controls.Add(this.lblIntervalResubscription);
             this.gbIntervals.Controls.Add(this.tbIntervalReconnect);
             this.gbIntervals.Controls.Add(this.lblIntervalReconnect);
             this.gbIntervals.Controls.Add(this.cbIntervalsUseDefaults);
@@ -128,15 +128,15 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             this.gbIntervals.TabStop = false;
             this.gbIntervals.Text = "Intervals settings";
             // 
-            // lblIntervalResuscription
+            // lblIntervalResubscription
             // 
-            this.lblIntervalResuscription.AutoSize = true;
-            this.lblIntervalResuscription.Location = new System.Drawing.Point(206, 130);
-            this.lblIntervalResuscription.Margin = new System.Windows.Forms.Padding(6);
-            this.lblIntervalResuscription.Name = "lblIntervalResuscription";
-            this.lblIntervalResuscription.Size = new System.Drawing.Size(148, 13);
-            this.lblIntervalResuscription.TabIndex = 7;
-            this.lblIntervalResuscription.Text = "Resubscribtion interval ( ms ) :";
+            this.lblIntervalResubscription.AutoSize = true;
+            this.lblIntervalResubscription.Location = new System.Drawing.Point(206, 130);
+            this.lblIntervalResubscription.Margin = new System.Windows.Forms.Padding(6);
+            this.lblIntervalResubscription.Name = "lblIntervalResubscription";
+            this.lblIntervalResubscription.Size = new System.Drawing.Size(148, 13);
+            this.lblIntervalResubscription.TabIndex = 7;
+            this.lblIntervalResubscription.Text = "Resubscribtion interval ( ms ) :";
             // 
             // tbIntervalReconnect
             // 
@@ -180,13 +180,13 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             this.pbIntervals.TabIndex = 1;
             this.pbIntervals.TabStop = false;
             // 
-            // tbIntervalResuscription
+            // tbIntervalResubscription
             // 
-            this.tbIntervalResuscription.Enabled = false;
-            this.tbIntervalResuscription.Location = new System.Drawing.Point(209, 152);
-            this.tbIntervalResuscription.Name = "tbIntervalResuscription";
-            this.tbIntervalResuscription.Size = new System.Drawing.Size(186, 20);
-            this.tbIntervalResuscription.TabIndex = 8;
+            this.tbIntervalResubscription.Enabled = false;
+            this.tbIntervalResubscription.Location = new System.Drawing.Point(209, 152);
+            this.tbIntervalResubscription.Name = "tbIntervalResubscription";
+            this.tbIntervalResubscription.Size = new System.Drawing.Size(186, 20);
+            this.tbIntervalResubscription.TabIndex = 8;
             // 
             // PageConnection
             // 
@@ -216,11 +216,11 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
         private System.Windows.Forms.TextBox tbFeedAdapterPath;
         private System.Windows.Forms.CheckBox cbFeedUseDefaults;
         private System.Windows.Forms.Label lblFeedAdapterInfo;
-        private System.Windows.Forms.Label lblIntervalResuscription;
+        private System.Windows.Forms.Label lblIntervalResubscription;
         private System.Windows.Forms.TextBox tbIntervalReconnect;
         private System.Windows.Forms.Label lblIntervalReconnect;
         private System.Windows.Forms.CheckBox cbIntervalsUseDefaults;
-        private System.Windows.Forms.TextBox tbIntervalResuscription;
+        private System.Windows.Forms.TextBox tbIntervalResubscription;
         #endregion
     }
 }

@@ -32,7 +32,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
         /// <summary>
         /// Whether the page has already been shown.
         /// </summary>
-        bool firstShwon = false;
+        bool firstShown = false;
 
         #endregion
 
@@ -62,9 +62,9 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             base.OnShow();
             // Controls are loaded from the data only on the first visit, so moving back and forth
             // between pages keeps what the user typed.
-            if (!firstShwon)
+            if (!firstShown)
             {
-                firstShwon = true;
+                firstShown = true;
                 //initialize boxes
                 cbFeedUseDefaults.Checked = dataSOA.UseDefaultAdapter;
                 // With defaults on, the path box stays disabled and empty, as set in the designer.
@@ -77,9 +77,9 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
                 if (!cbIntervalsUseDefaults.Checked)
                 {
                     tbIntervalReconnect.Enabled = true;
-                    tbIntervalResuscription.Enabled = true;
+                    tbIntervalResubscription.Enabled = true;
                     tbIntervalReconnect.Text = dataSOA.ReconnectionInterval.ToString();
-                    tbIntervalResuscription.Text = dataSOA.ResubscriptionInterval.ToString();
+                    tbIntervalResubscription.Text = dataSOA.ResubscriptionInterval.ToString();
                 }
             }
         }
@@ -105,8 +105,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
                     MessageBox.Show("Reconnection interval field have to be a whole number.", "Invalid input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     return false;
                 }
-                if ((!string.IsNullOrEmpty(this.tbIntervalResuscription.Text))
-                    && (!long.TryParse(this.tbIntervalResuscription.Text, out parsed)))
+                if ((!string.IsNullOrEmpty(this.tbIntervalResubscription.Text))
+                    && (!long.TryParse(this.tbIntervalResubscription.Text, out parsed)))
                 {
                     MessageBox.Show("Resubscription interval field have to be a whole number.", "Invalid input", MessageBoxButtons.OK, MessageBoxIcon.Stop);
                     return false;
@@ -123,7 +123,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             base.OnFinish();
             // The controls were never loaded from the data, so writing them back would overwrite
             // the stored settings with designer values.
-            if (!firstShwon)
+            if (!firstShown)
             {
                 return;
             }
@@ -147,7 +147,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             else
             {
                 long parsedIntervalReconnect = 0;
-                long parsedIntervalResuscription = 0;
+                long parsedIntervalResubscription = 0;
 
                 // An empty field keeps 0. A failed parse also sets 0, so "abc" would be stored as
                 // 0.
@@ -156,11 +156,11 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
                     long.TryParse(tbIntervalReconnect.Text, out parsedIntervalReconnect);
                 }
 
-                if (!string.IsNullOrEmpty(tbIntervalResuscription.Text))
+                if (!string.IsNullOrEmpty(tbIntervalResubscription.Text))
                 {
-                    long.TryParse(tbIntervalResuscription.Text, out parsedIntervalResuscription);
+                    long.TryParse(tbIntervalResubscription.Text, out parsedIntervalResubscription);
                 }
-                dataSOA.SetIntervals(false, parsedIntervalReconnect, parsedIntervalResuscription);
+                dataSOA.SetIntervals(false, parsedIntervalReconnect, parsedIntervalResubscription);
             }
         }
 
@@ -172,7 +172,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
         private void CbIntervalsUseDefaults_OnCheckedChanged(object sender, EventArgs e)
         {
             this.tbIntervalReconnect.Enabled = !cbIntervalsUseDefaults.Checked;
-            this.tbIntervalResuscription.Enabled = !cbIntervalsUseDefaults.Checked;
+            this.tbIntervalResubscription.Enabled = !cbIntervalsUseDefaults.Checked;
         }
 
         #endregion

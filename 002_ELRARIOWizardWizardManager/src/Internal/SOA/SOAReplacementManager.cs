@@ -30,27 +30,27 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             string loggingAttributes = Common.CommonReplacementManager.GenerateLoggingAttributes(data.DataLogging, safeLogFileName);
             string syncAttributes = Common.CommonReplacementManager.GenerateSynchronizationAttributes(data.DataSync);
 
-            string soaConnnectionAttribute = string.Empty;
+            string soaConnectionAttribute = string.Empty;
             // The connection attribute is written only when the adapter or the timeouts differ
             // from the defaults.
             if (!data.UseDefaultAdapter || !data.UseDefaultTimeOuts)
             {
-                soaConnnectionAttribute += "\t\t[ELRARIO.Attributes.SOA.ELRARIOConnection(";
+                soaConnectionAttribute += "\t\t[ELRARIO.Attributes.SOA.ELRARIOConnection(";
 
-                soaConnnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOReconnectInterval = " + data.ReconnectionInterval + ", " : string.Empty;
-                soaConnnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOResubscriptionInterval = " + data.ResubscriptionInterval + ", " : string.Empty;
+                soaConnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOReconnectInterval = " + data.ReconnectionInterval + ", " : string.Empty;
+                soaConnectionAttribute += !data.UseDefaultTimeOuts ? "ELRARIOResubscriptionInterval = " + data.ResubscriptionInterval + ", " : string.Empty;
                 // The path is escaped for the string literal.
-                soaConnnectionAttribute += !data.UseDefaultAdapter ? "ELRARIOFeedAdapterPath = \"" + Common.CommonReplacementManager.EscapeLiteral(data.PathAdapter) + "\", " : string.Empty;
+                soaConnectionAttribute += !data.UseDefaultAdapter ? "ELRARIOFeedAdapterPath = \"" + Common.CommonReplacementManager.EscapeLiteral(data.PathAdapter) + "\", " : string.Empty;
                 // Every clause above ends with ", ", and the condition guarantees at least one was
                 // added, so dropping the last two characters removes only the trailing separator.
                 // Example: with custom timeouts only, the result is "ELRARIOReconnectInterval = 5,
                 // ELRARIOResubscriptionInterval = 10".
-                soaConnnectionAttribute = soaConnnectionAttribute.Remove(soaConnnectionAttribute.Length - 2);
+                soaConnectionAttribute = soaConnectionAttribute.Remove(soaConnectionAttribute.Length - 2);
 
-                soaConnnectionAttribute += ")]";
+                soaConnectionAttribute += ")]";
             }
 
-            return loggingAttributes + syncAttributes + soaConnnectionAttribute;
+            return loggingAttributes + syncAttributes + soaConnectionAttribute;
         }
 
         private static string GenerateEventAttributes(ELRARIOFile.Data.SOA.SOAData data)
