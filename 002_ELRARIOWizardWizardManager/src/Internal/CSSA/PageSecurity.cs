@@ -199,15 +199,15 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
                 // ELRARIO_HOME must name the folder that holds ELRARIO.dll.
                 libraryPath += @"\ELRARIO.dll";
 
-                System.Reflection.Assembly useType = System.Reflection.Assembly.LoadFile(libraryPath);
-                if (useType == null)
+                System.Reflection.Assembly library = System.Reflection.Assembly.LoadFile(libraryPath);
+                if (library == null)
                 {
                     MessageBox.Show("Error while trying to load the library for generating keys.", "Missing library.");
                     return;
                 }
 
-                Type useClass = useType.GetType("ELRARIO.ELRARIOManager");
-                if (useClass == null)
+                Type managerType = library.GetType("ELRARIO.ELRARIOManager");
+                if (managerType == null)
                 {
                     MessageBox.Show("Error while trying to load the class for generating keys.", "Missing class.");
                     return;
@@ -215,7 +215,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.CSSA
 
                 object[] args = new object[] { size, null, null };
 
-                System.Reflection.MethodInfo info = useClass.GetMethod("GenerateKeys");
+                System.Reflection.MethodInfo info = managerType.GetMethod("GenerateKeys");
                 if (info == null)
                 {
                     MessageBox.Show("Error while trying to load the method for generating keys.", "Missing method.");

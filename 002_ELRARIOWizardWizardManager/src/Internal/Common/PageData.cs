@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Text;
 using System.Windows.Forms;
 
-using C = ELRARIO.Wizard.WizardManager.Properties;
+using ELRARIO.Wizard.WizardManager.Properties;
 using MessageData = ELRARIOFile.Data.Common.MessageData;
 
 namespace ELRARIO.Wizard.WizardManager.Internal.Common
@@ -83,7 +83,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             // pbData
             // 
             this.pbData.ErrorImage = null;
-            this.pbData.Image = C.Resources.data;
+            this.pbData.Image = Resources.data;
             this.pbData.InitialImage = null;
             this.pbData.Location = new System.Drawing.Point(20, 14);
             this.pbData.Margin = new Padding(10);

@@ -154,12 +154,12 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.tbServiceURL = new System.Windows.Forms.TextBox();
             this.lblServiceURL = new System.Windows.Forms.Label();
             this.lblIsPropertyInfo = new System.Windows.Forms.Label();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
+            this.pbServiceURL = new System.Windows.Forms.PictureBox();
             this.lblServiceURLInfo = new System.Windows.Forms.Label();
             this.lblServiceNameInfo = new System.Windows.Forms.Label();
-            this.pbManaged = new System.Windows.Forms.PictureBox();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pbManaged)).BeginInit();
+            this.pbServiceName = new System.Windows.Forms.PictureBox();
+            ((System.ComponentModel.ISupportInitialize)(this.pbServiceURL)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbServiceName)).BeginInit();
             this.SuspendLayout();
             // 
             // cbServiceURLIsProperty
@@ -224,17 +224,17 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.lblIsPropertyInfo.TabIndex = 49;
             this.lblIsPropertyInfo.Text = "If \"Use property\" is not checked then the value will be stored in an atribute.";
             // 
-            // pictureBox1
+            // pbServiceURL
             // 
-            this.pictureBox1.ErrorImage = null;
-            this.pictureBox1.Image = global::ELRARIO.Wizard.WizardManager.Properties.Resources.service_url;
-            this.pictureBox1.InitialImage = null;
-            this.pictureBox1.Location = new System.Drawing.Point(30, 234);
-            this.pictureBox1.Margin = new System.Windows.Forms.Padding(20);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(128, 128);
-            this.pictureBox1.TabIndex = 51;
-            this.pictureBox1.TabStop = false;
+            this.pbServiceURL.ErrorImage = null;
+            this.pbServiceURL.Image = global::ELRARIO.Wizard.WizardManager.Properties.Resources.service_url;
+            this.pbServiceURL.InitialImage = null;
+            this.pbServiceURL.Location = new System.Drawing.Point(30, 234);
+            this.pbServiceURL.Margin = new System.Windows.Forms.Padding(20);
+            this.pbServiceURL.Name = "pbServiceURL";
+            this.pbServiceURL.Size = new System.Drawing.Size(128, 128);
+            this.pbServiceURL.TabIndex = 51;
+            this.pbServiceURL.TabStop = false;
             // 
             // lblServiceURLInfo
             // 
@@ -256,17 +256,17 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.lblServiceNameInfo.TabIndex = 53;
             this.lblServiceNameInfo.Text = "The service name should match exacly the server and client side.";
             // 
-            // pbManaged
+            // pbServiceName
             // 
-            this.pbManaged.ErrorImage = null;
-            this.pbManaged.Image = ((System.Drawing.Image)(resources.GetObject("pbManaged.Image")));
-            this.pbManaged.InitialImage = null;
-            this.pbManaged.Location = new System.Drawing.Point(30, 53);
-            this.pbManaged.Margin = new System.Windows.Forms.Padding(20);
-            this.pbManaged.Name = "pbManaged";
-            this.pbManaged.Size = new System.Drawing.Size(128, 128);
-            this.pbManaged.TabIndex = 50;
-            this.pbManaged.TabStop = false;
+            this.pbServiceName.ErrorImage = null;
+            this.pbServiceName.Image = ((System.Drawing.Image)(resources.GetObject("pbServiceName.Image")));
+            this.pbServiceName.InitialImage = null;
+            this.pbServiceName.Location = new System.Drawing.Point(30, 53);
+            this.pbServiceName.Margin = new System.Windows.Forms.Padding(20);
+            this.pbServiceName.Name = "pbServiceName";
+            this.pbServiceName.Size = new System.Drawing.Size(128, 128);
+            this.pbServiceName.TabIndex = 50;
+            this.pbServiceName.TabStop = false;
             // 
             // PageService
             // 
@@ -274,8 +274,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.Controls.Add(this.lblServiceNameInfo);
             this.Controls.Add(this.lblServiceURLInfo);
-            this.Controls.Add(this.pictureBox1);
-            this.Controls.Add(this.pbManaged);
+            this.Controls.Add(this.pbServiceURL);
+            this.Controls.Add(this.pbServiceName);
             this.Controls.Add(this.lblIsPropertyInfo);
             this.Controls.Add(this.cbServiceURLIsProperty);
             this.Controls.Add(this.tbServiceURL);
@@ -284,8 +284,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.Controls.Add(this.tbServiceName);
             this.Controls.Add(this.lblServiceName);
             this.Name = "PageService";
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pbManaged)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbServiceURL)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbServiceName)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -302,8 +302,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
         private TextBox tbServiceName;
         private Label lblServiceName;
         private Label lblIsPropertyInfo;
-        private PictureBox pbManaged;
-        private PictureBox pictureBox1;
+        private PictureBox pbServiceName;
+        private PictureBox pbServiceURL;
         private Label lblServiceURLInfo;
         private Label lblServiceNameInfo;
 

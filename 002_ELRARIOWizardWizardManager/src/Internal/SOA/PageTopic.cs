@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using C = ELRARIO.Wizard.WizardManager.Properties;
+using ELRARIO.Wizard.WizardManager.Properties;
 using SOAData = ELRARIOFile.Data.SOA.SOAData;
 
 namespace ELRARIO.Wizard.WizardManager.Internal.SOA
@@ -13,7 +13,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
     {
         private SOAData dataSOA;
 
-        private bool fisrtShown = false;
+        private bool firstShown = false;
 
         internal PageTopic(SOAData data)
         {
@@ -35,9 +35,9 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
         {
             base.OnShow();
 
-            if (!this.fisrtShown)
+            if (!this.firstShown)
             {
-                fisrtShown = true;
+                firstShown = true;
                 this.tbEventTopic.Text = dataSOA.TopicName.Value;
                 this.cbEventTopicIsProperty.Checked = dataSOA.TopicName.IsProperty;
             }
@@ -52,8 +52,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
         {
             base.OnFinish();
 
-            // If first shown then we really have nothing to save
-            if (!this.fisrtShown)
+            // If the page was never shown, there is nothing to save.
+            if (!this.firstShown)
             {
                 return;
             }
@@ -102,7 +102,7 @@ namespace ELRARIO.Wizard.WizardManager.Internal.SOA
             // pbEventTopic
             // 
             this.pbEventTopic.ErrorImage = null;
-            this.pbEventTopic.Image = C.Resources.event_topic;
+            this.pbEventTopic.Image = Resources.event_topic;
             this.pbEventTopic.InitialImage = null;
             this.pbEventTopic.Location = new System.Drawing.Point(43, 128);
             this.pbEventTopic.Name = "pbEventTopic";

@@ -43,11 +43,11 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.lblLoggingDebugMax = new System.Windows.Forms.Label();
             this.lblLoggingDebugMin = new System.Windows.Forms.Label();
             this.cbDebugMin = new System.Windows.Forms.ComboBox();
-            this.pictureBox2 = new System.Windows.Forms.PictureBox();
+            this.pbLoggingRolling = new System.Windows.Forms.PictureBox();
             this.lblLoggingRolling = new System.Windows.Forms.Label();
-            this.pictureBox1 = new System.Windows.Forms.PictureBox();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).BeginInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
+            this.pbLoggingDebug = new System.Windows.Forms.PictureBox();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLoggingRolling)).BeginInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLoggingDebug)).BeginInit();
             this.SuspendLayout();
             // 
             // lblLoggingDebug
@@ -156,17 +156,17 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.cbDebugMin.Size = new System.Drawing.Size(200, 21);
             this.cbDebugMin.TabIndex = 10;
             // 
-            // pictureBox2
+            // pbLoggingRolling
             // 
-            this.pictureBox2.ErrorImage = null;
-            this.pictureBox2.Image = global::ELRARIO.Wizard.WizardManager.Properties.Resources.logging_rolling;
-            this.pictureBox2.InitialImage = null;
-            this.pictureBox2.Location = new System.Drawing.Point(20, 266);
-            this.pictureBox2.Margin = new System.Windows.Forms.Padding(10);
-            this.pictureBox2.Name = "pictureBox2";
-            this.pictureBox2.Size = new System.Drawing.Size(128, 128);
-            this.pictureBox2.TabIndex = 1;
-            this.pictureBox2.TabStop = false;
+            this.pbLoggingRolling.ErrorImage = null;
+            this.pbLoggingRolling.Image = global::ELRARIO.Wizard.WizardManager.Properties.Resources.logging_rolling;
+            this.pbLoggingRolling.InitialImage = null;
+            this.pbLoggingRolling.Location = new System.Drawing.Point(20, 266);
+            this.pbLoggingRolling.Margin = new System.Windows.Forms.Padding(10);
+            this.pbLoggingRolling.Name = "pbLoggingRolling";
+            this.pbLoggingRolling.Size = new System.Drawing.Size(128, 128);
+            this.pbLoggingRolling.TabIndex = 1;
+            this.pbLoggingRolling.TabStop = false;
             // 
             // lblLoggingRolling
             // 
@@ -178,17 +178,17 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.lblLoggingRolling.TabIndex = 20;
             this.lblLoggingRolling.Text = "File Logging Settings:";
             // 
-            // pictureBox1
+            // pbLoggingDebug
             // 
-            this.pictureBox1.ErrorImage = null;
-            this.pictureBox1.Image = ((System.Drawing.Image)(resources.GetObject("pictureBox1.Image")));
-            this.pictureBox1.InitialImage = null;
-            this.pictureBox1.Location = new System.Drawing.Point(20, 56);
-            this.pictureBox1.Margin = new System.Windows.Forms.Padding(10);
-            this.pictureBox1.Name = "pictureBox1";
-            this.pictureBox1.Size = new System.Drawing.Size(128, 128);
-            this.pictureBox1.TabIndex = 0;
-            this.pictureBox1.TabStop = false;
+            this.pbLoggingDebug.ErrorImage = null;
+            this.pbLoggingDebug.Image = ((System.Drawing.Image)(resources.GetObject("pbLoggingDebug.Image")));
+            this.pbLoggingDebug.InitialImage = null;
+            this.pbLoggingDebug.Location = new System.Drawing.Point(20, 56);
+            this.pbLoggingDebug.Margin = new System.Windows.Forms.Padding(10);
+            this.pbLoggingDebug.Name = "pbLoggingDebug";
+            this.pbLoggingDebug.Size = new System.Drawing.Size(128, 128);
+            this.pbLoggingDebug.TabIndex = 0;
+            this.pbLoggingDebug.TabStop = false;
             // 
             // PageLogging
             // 
@@ -206,11 +206,11 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
             this.Controls.Add(this.lblLoggingDebugMin);
             this.Controls.Add(this.cbDebugMin);
             this.Controls.Add(this.lblLoggingDebug);
-            this.Controls.Add(this.pictureBox2);
-            this.Controls.Add(this.pictureBox1);
+            this.Controls.Add(this.pbLoggingRolling);
+            this.Controls.Add(this.pbLoggingDebug);
             this.Name = "PageLogging";
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox2)).EndInit();
-            ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLoggingRolling)).EndInit();
+            ((System.ComponentModel.ISupportInitialize)(this.pbLoggingDebug)).EndInit();
             this.ResumeLayout(false);
             this.PerformLayout();
 
@@ -218,8 +218,8 @@ namespace ELRARIO.Wizard.WizardManager.Internal.Common
 
         #endregion
 
-        private System.Windows.Forms.PictureBox pictureBox1;
-        private System.Windows.Forms.PictureBox pictureBox2;
+        private System.Windows.Forms.PictureBox pbLoggingDebug;
+        private System.Windows.Forms.PictureBox pbLoggingRolling;
         private System.Windows.Forms.Label lblLoggingDebug;
         /// <summary>
         /// The text is passed on exactly as typed when the wizard finishes, with no check here.
