@@ -125,45 +125,45 @@ namespace ELRARIO
                     return;
                 }
                 lockType = value;
-                ELRARIO.Internal.Monitor.IMonitor monitor1 = this.monitorProviders;
-                monitor1.Enter();
+                ELRARIO.Internal.Monitor.IMonitor oldMonitorProviders = this.monitorProviders;
+                oldMonitorProviders.Enter();
                 try
                 {
                     this.monitorProviders = Internal.MainAttributes.GetMonitor(this.lockType);
                 }
                 finally
                 {
-                    monitor1.Exit();
+                    oldMonitorProviders.Exit();
                 }
-                ELRARIO.Internal.Monitor.IMonitor monitor2 = this.monitorConsumers;
-                monitor2.Enter();
+                ELRARIO.Internal.Monitor.IMonitor oldMonitorConsumers = this.monitorConsumers;
+                oldMonitorConsumers.Enter();
                 try
                 {
                     this.monitorConsumers = Internal.MainAttributes.GetMonitor(this.lockType);
                 }
                 finally
                 {
-                    monitor2.Exit();
+                    oldMonitorConsumers.Exit();
                 }
-                ELRARIO.Internal.Monitor.IMonitor monitor3 = this.monitorServers;
-                monitor3.Enter();
+                ELRARIO.Internal.Monitor.IMonitor oldMonitorServers = this.monitorServers;
+                oldMonitorServers.Enter();
                 try
                 {
                     this.monitorServers = Internal.MainAttributes.GetMonitor(this.lockType);
                 }
                 finally
                 {
-                    monitor3.Exit();
+                    oldMonitorServers.Exit();
                 }
-                ELRARIO.Internal.Monitor.IMonitor monitor4 = this.monitorClients;
-                monitor4.Enter();
+                ELRARIO.Internal.Monitor.IMonitor oldMonitorClients = this.monitorClients;
+                oldMonitorClients.Enter();
                 try
                 {
                     this.monitorClients = Internal.MainAttributes.GetMonitor(this.lockType);
                 }
                 finally
                 {
-                    monitor4.Exit();
+                    oldMonitorClients.Exit();
                 }
             }
         }

@@ -12,7 +12,7 @@ namespace QuaneRia.Utils
 
         private static Database RemapWithoutTablesLocal(Database database)
         {
-            Dictionary<EnumTable, EnumTable> remapedEnumTables
+            Dictionary<EnumTable, EnumTable> remappedEnumTables
                 = new Dictionary<EnumTable, EnumTable>();
 
             Database result = Database.CreateDatabase(
@@ -35,7 +35,7 @@ namespace QuaneRia.Utils
                     rEnumTable.AddValue(enumTable.GetValueByIndex(valueIndex), enumTable.GetDisplayByIndex(valueIndex));
                 }
 
-                remapedEnumTables.Add(enumTable, rEnumTable);
+                remappedEnumTables.Add(enumTable, rEnumTable);
                 result.AddEnumTable(rEnumTable);
             }
 
@@ -50,7 +50,7 @@ namespace QuaneRia.Utils
 				{
 					EnumTable enumTable;
 
-					remapedEnumTables.TryGetValue(oldRecord.EnumTable, out enumTable);
+					remappedEnumTables.TryGetValue(oldRecord.EnumTable, out enumTable);
 
 					newRecord =
 						result.CreateRecord(oldRecord.Id, oldRecord.Name, oldRecord.Alias, enumTable);

@@ -30,7 +30,7 @@ namespace ELRARIO.Attributes.CSSA
     ///    public class ELRARIOServerExample
     ///    {
     ///         [ELRARIOServerDecriptKey]
-    ///         private string decriptKey;
+    ///         private string decryptKey;
     ///    }
     /// }
     /// </code>

@@ -99,7 +99,7 @@ namespace ELRARIO.Internal.Validation
 
             // Events are wired last, once Data and NewConsumer are set on the storage they are
             // hooked up to.
-            providerValidator.IntializeEvents(provider, eventInfo, pvStorage);
+            providerValidator.InitializeEvents(provider, eventInfo, pvStorage);
 
             return pvStorage;
         }
@@ -173,13 +173,13 @@ namespace ELRARIO.Internal.Validation
 
             string serviceName = String.Empty;
             string url = String.Empty;
-            string decriptKey = String.Empty;
+            string decryptKey = String.Empty;
 
             ServerEventInfo serverEventInfo = null;
 
             cpfserver = serverValidator.ReflectAndValidate(type);
 
-            fieldsAndPropsValidator.ReflectFieldsAndProperties(server, type, out cpfserverService, out cpfserverURL, out elrarioServerServerKey, out serviceName, out url, out decriptKey);
+            fieldsAndPropsValidator.ReflectFieldsAndProperties(server, type, out cpfserverService, out cpfserverURL, out elrarioServerServerKey, out serviceName, out url, out decryptKey);
             // The mode is passed so the events looked for can depend on it.
             eventValidator.ReflectEvents(type, modeType, out serverEventInfo);
 
@@ -192,7 +192,7 @@ namespace ELRARIO.Internal.Validation
             if (modeType == ELRARIOModeType.Secure || modeType == ELRARIOModeType.SecureAuthentication)
             {
                 serverDecryptKey =
-                    fieldsAndPropsValidator.ValidateDecryptKey(type.FullName, cpfserver, elrarioServerServerKey, decriptKey, modeType);
+                    fieldsAndPropsValidator.ValidateDecryptKey(type.FullName, cpfserver, elrarioServerServerKey, decryptKey, modeType);
             }
 
             sStorage = new ServerValidationStorage(useInvoke, useCompression, conversionType,
@@ -205,7 +205,7 @@ namespace ELRARIO.Internal.Validation
             sStorage.Data = this.eventValidator.ValidateDelegates(type.FullName, serverEventInfo);
 
             // Wiring follows the Data assignment so events are hooked to a fully built storage.
-            this.serverValidator.IntializeEvents(server, serverEventInfo, sStorage);
+            this.serverValidator.InitializeEvents(server, serverEventInfo, sStorage);
 
             return sStorage;            
         }
@@ -279,7 +279,7 @@ namespace ELRARIO.Internal.Validation
             // Delegates are set on the storage before its events are wired below.
             cStorage.Data = this.eventValidator.ValidateDelegates(type.FullName, clientEventInfo);
 
-            this.clientValidator.IntializeEvents(client, clientEventInfo, cStorage);
+            this.clientValidator.InitializeEvents(client, clientEventInfo, cStorage);
 
             return cStorage;            
         }

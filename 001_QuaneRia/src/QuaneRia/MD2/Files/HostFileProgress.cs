@@ -71,11 +71,10 @@ namespace QuaneRia.MD2.Files
             long length = this.file.Length;
             // lastChunk is the index of the final chunk. For example, 16384 bytes at 8192 per
             // chunk gives 1, 16385 bytes gives 2, and an empty file gives 0.
-            int zz = (int)(length / chunkSize);
+            lastChunk = (int)(length / chunkSize);
             if (length != 0 && (length % chunkSize) == 0) {
-                zz--;
+                lastChunk--;
             }
-            lastChunk = zz;
             this.host = senderHost.host;
             this.fileProgresses = senderHost.fileProgresses;
             this.requestId = senderHost.currentRequestId.IncrementAndGet();
@@ -116,11 +115,11 @@ namespace QuaneRia.MD2.Files
             FileStream fin = new FileStream(file.FullName, FileMode.Open, FileAccess.Read);
             // The offset is computed in long, so large files do not overflow int.
             fin.Seek((long)chunkToSend * chunkSize,SeekOrigin.Begin);
-            int readedBytes = fin.Read(buffer, 0, chunkSize);
+            int readBytes = fin.Read(buffer, 0, chunkSize);
             fin.Close();
-            if (readedBytes < chunkSize) {
-                    byte[] newBuffer = new byte[readedBytes];
-                    Array.Copy(buffer, newBuffer, readedBytes);
+            if (readBytes < chunkSize) {
+                    byte[] newBuffer = new byte[readBytes];
+                    Array.Copy(buffer, newBuffer, readBytes);
                     buffer = newBuffer;
             }
             // The final chunk is sent as -(n + 1), which marks the end. For example, last chunk 2

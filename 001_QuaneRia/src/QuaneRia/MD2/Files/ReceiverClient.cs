@@ -44,7 +44,7 @@ namespace QuaneRia.MD2.Files
             this.clientListener = clientListener;
             this.listener = listener;
 
-            client = new Client(endpointURI, Transport.Base.defaultSeriveName, this);
+            client = new Client(endpointURI, Transport.Base.defaultServiceName, this);
 
             // The database has to exist before start(), because initialize builds the services
             // from it.
@@ -82,7 +82,7 @@ namespace QuaneRia.MD2.Files
 			this.clientListener = clientListener;
             this.listener = listener;
 
-            client = new Client(endpointURI, servicePrefix + Transport.Base.defaultSeriveName, this);
+            client = new Client(endpointURI, servicePrefix + Transport.Base.defaultServiceName, this);
 
             // The database has to exist before start(), because initialize builds the services
             // from it.

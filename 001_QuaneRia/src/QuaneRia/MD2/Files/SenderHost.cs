@@ -41,7 +41,7 @@ namespace QuaneRia.MD2.Files {
             this.transportListener = transportListener;
             // The host starts at once. If start fails, the host is stopped before the wrapped
             // exception is thrown.
-            host = new Host(endpointsURI, Transport.Base.defaultSeriveName, this);
+            host = new Host(endpointsURI, Transport.Base.defaultServiceName, this);
             try {
                 host.start();
             } catch (System.Exception e) {
@@ -53,7 +53,7 @@ namespace QuaneRia.MD2.Files {
         public SenderHost(string endpointsURI, IMetaHostReceivingProgressListener listener, IHostTransportProgress transportListener, string servicePrefix) {
             this.listener = listener;
             this.transportListener = transportListener;
-            host = new Host(endpointsURI, servicePrefix + Transport.Base.defaultSeriveName, this);
+            host = new Host(endpointsURI, servicePrefix + Transport.Base.defaultServiceName, this);
             try {
                 host.start();
             } catch (System.Exception e) {
@@ -144,19 +144,19 @@ namespace QuaneRia.MD2.Files {
                         break;
                     }
                 case 2: {
-                        bool hasF = false;
+                        bool found = false;
                         long requestNo = message[1].Value.I64;
                         HostFileProgress f = null;
                         syncEx.Enter();
                         try {
-                            hasF = fileProgresses.TryGetValue(requestNo, out f);
+                            found = fileProgresses.TryGetValue(requestNo, out f);
                         } finally {
                             syncEx.Exit();
                         }
 
                         // The lookup is done under the lock, but the progress object handles the
                         // message outside it.
-                        if (hasF) {
+                        if (found) {
                             f.messageArrived(message);
                         } else {
                             logger.Error("Response for unknown request.");

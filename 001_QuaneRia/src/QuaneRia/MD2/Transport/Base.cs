@@ -17,7 +17,7 @@ namespace QuaneRia.MD2.Transport
 	{
         protected log4net.ILog logger = Utils.Logger.GetLog();
 
-		public static string defaultSeriveName = "TRANSPORT_SERVICE";
+		public static string defaultServiceName = "TRANSPORT_SERVICE";
 
 		protected string uri;
         public Database transportDb;

@@ -17,7 +17,7 @@ namespace QuaneRia.MD2.Transport {
         private PublisherSecurity clientSecurity;
 
         public bool transportEstablished;
-	    private bool handshakeAlreadySend;
+	    private bool handshakeAlreadySent;
 	    private readonly ICListener listener;
 	    private BlockingQueue tasks;
 	    internal AtomicBoolean stopDispatcher;
@@ -87,7 +87,7 @@ namespace QuaneRia.MD2.Transport {
                 try {
                     // The handshake is sent once per connection and reset when the connection
                     // drops.
-                    if (handshakeAlreadySend)
+                    if (handshakeAlreadySent)
                         return true;
                     OTS.Message msg = createMessage(4);
 
@@ -95,7 +95,7 @@ namespace QuaneRia.MD2.Transport {
                     msg.AddValue(RecordValue.Create(clientInstrumentRecord, Value.Create(clientInstrumentName), false));
                     security.Update(msg, true);
                     security.Status = Status.Create(State.Live, "Handshke");
-                    handshakeAlreadySend = true;
+                    handshakeAlreadySent = true;
                 } finally {
                     syncEx.Exit();
                 }
@@ -126,7 +126,7 @@ namespace QuaneRia.MD2.Transport {
             if (security.Name.CompareTo(clientInstrumentName) == 0) {
                 syncEx.Enter();
                 try {
-                    handshakeAlreadySend = false;
+                    handshakeAlreadySent = false;
                     // Lost is reported only after an established connection, and only once.
                     if (!transportEstablished)
                         return;
@@ -173,7 +173,7 @@ namespace QuaneRia.MD2.Transport {
             if (security.Name.CompareTo(hostInstrumentName) == 0) {
                 syncEx.Enter();
                 try {
-                    handshakeAlreadySend = false;
+                    handshakeAlreadySent = false;
                     if (!transportEstablished)
                         return;
                     transportEstablished = false;

@@ -206,7 +206,7 @@ namespace QuaneRia.MD2.Transport
             }
 
             // otherwise, a request for data is received.
-            ClientId info2 = null;
+            ClientId requestingClient = null;
             syncEx.Enter();
             try
             {
@@ -215,7 +215,7 @@ namespace QuaneRia.MD2.Transport
                     logger.Info("Not expected update for: " + security.Name);
                     return;
                 }
-                info2 = clientSecurities[security.Name];
+                requestingClient = clientSecurities[security.Name];
             }
             finally
             {
@@ -223,7 +223,7 @@ namespace QuaneRia.MD2.Transport
             }
 
             // queueing the task to the task queue.
-            tasks.Enqueue(new HostTask(TaskType.messageArrived, info2, message));
+            tasks.Enqueue(new HostTask(TaskType.messageArrived, requestingClient, message));
         }
 
         public override void NewStatus(Security security, Status oldStatus, Status newStatus)

@@ -134,7 +134,7 @@ namespace ELRARIO.Internal.MH.Client
                     // A failed handshake is reported only when authentication is used; otherwise
                     // it is ignored and sending stays blocked.
                     if (this.useAuthentication)//false here means no secure and no authentication but secure session was established.
-                        this.clientStorage.SendAuthnticated(reference, meta, false);
+                        this.clientStorage.SendAuthenticated(reference, meta, false);
                 }
                 else//if you have error and authn thats bad but if you dont then you are ready to send messages securely
                 {
@@ -143,7 +143,7 @@ namespace ELRARIO.Internal.MH.Client
 
                     if (this.useAuthentication)
                     {
-                        this.clientStorage.SendAuthnticated(reference, meta, true);//this is ok either secure or not
+                        this.clientStorage.SendAuthenticated(reference, meta, true);//this is ok either secure or not
                     }
                     else if (this.useSecure) //succeeded but no authn then do the connected here
                     {

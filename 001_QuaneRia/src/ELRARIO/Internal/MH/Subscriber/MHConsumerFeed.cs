@@ -84,8 +84,8 @@ namespace ELRARIO.Internal.MH.Subscriber
             {
                 // A service is disposed only when its last security is removed; the feed stops
                 // once no services remain.
-                int seccurityLeft = mhService.RemoveSecurity(storage);
-                if (seccurityLeft == 0)
+                int securityLeft = mhService.RemoveSecurity(storage);
+                if (securityLeft == 0)
                 {
                     this.services.Remove(storage.ServiceName);
                     mhService.Dispose();

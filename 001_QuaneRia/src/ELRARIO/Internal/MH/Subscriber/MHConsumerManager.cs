@@ -13,12 +13,12 @@ namespace ELRARIO.Internal.MH.Subscriber
     {
         static Dictionary<string, MHConsumerFeed> feeds = new Dictionary<string, MHConsumerFeed>();
 
-        internal static void AddStorage(ConsumerValidationStorage storage, RefererenceWrapper objectRef, IMonitor monitor, Logger logger, long reconnectionInterval, long resubscribtionInterval, string feedAdapterPath)
+        internal static void AddStorage(ConsumerValidationStorage storage, RefererenceWrapper objectRef, IMonitor monitor, Logger logger, long reconnectionInterval, long resubscriptionInterval, string feedAdapterPath)
         {
             MHConsumerFeed feed = null;
             if (!feeds.TryGetValue(storage.ServiceURL, out feed))
             {
-                feed = new MHConsumerFeed(storage.ServiceURL, reconnectionInterval, resubscribtionInterval, feedAdapterPath, logger);
+                feed = new MHConsumerFeed(storage.ServiceURL, reconnectionInterval, resubscriptionInterval, feedAdapterPath, logger);
                 // The feed is started before it is recorded, so a failing Start leaves nothing in
                 // the map.
                 feed.Start();

@@ -184,7 +184,7 @@ namespace ELRARIO.Internal.Validation.CSSA
             }
         }
 
-        internal void SendAuthnticated(object client, string meta, bool success)
+        internal void SendAuthenticated(object client, string meta, bool success)
         {
             // Look for custom delegate.
             FieldInfo eventInfo = client.GetType().GetField(Data.Authenticated.EventName, BindingFlags.NonPublic  | BindingFlags.Instance);
@@ -356,8 +356,8 @@ namespace ELRARIO.Internal.Validation.CSSA
                 byte[] properties = null;
                 byte[] values = null;
 
-                byte[] properties2 = null;
-                byte[] values2 = null;
+                byte[] propertiesReturn = null;
+                byte[] valuesReturn = null;
 
                 if (dataConversionType == ELRARIODataConversionType.Managed)
                 {
@@ -369,14 +369,14 @@ namespace ELRARIO.Internal.Validation.CSSA
                 }
 
 
-                requestTemp(properties, values, out properties2, out values2);
+                requestTemp(properties, values, out propertiesReturn, out valuesReturn);
 
                 if (dataConversionType == ELRARIODataConversionType.Managed)
                 {
-                    return dataManager.GetObject(properties2, values2, Data.SendRequest.ReturnValue, memStream, useCompression);
+                    return dataManager.GetObject(propertiesReturn, valuesReturn, Data.SendRequest.ReturnValue, memStream, useCompression);
                 }
                 
-                return dataManager.GetObject(properties2, values2, Data.SendRequest.ReturnValue, byteBuffer, useCompression);
+                return dataManager.GetObject(propertiesReturn, valuesReturn, Data.SendRequest.ReturnValue, byteBuffer, useCompression);
                 
             }
             return null;

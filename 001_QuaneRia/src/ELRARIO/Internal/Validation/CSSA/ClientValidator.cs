@@ -73,7 +73,7 @@ namespace ELRARIO.Internal.Validation.CSSA
         /// Adds the handlers through each event's add accessor via reflection, so the storage
         /// receives whatever the client raises. No handler is ever removed here.
         /// </summary>
-        internal void IntializeEvents(object client, ClientEventInfo eventsInfo, ClientValidationStorage storage)
+        internal void InitializeEvents(object client, ClientEventInfo eventsInfo, ClientValidationStorage storage)
         {
             // Attach event handler for SendMessage event
             if (eventsInfo.ELRARIOSendMessage != null)

@@ -252,7 +252,7 @@ namespace ELRARIO.Internal.Validation.CSSA
     /// Serialises data with the SendMessage parameter metadata and hands the arrays to the outbound
     /// delegate.
     /// </summary>
-    public void SendMessageEventHandler(string cliendID, object data)
+    public void SendMessageEventHandler(string clientID, object data)
     {
       // The delegate is copied into a local so a concurrent SetDelegates cannot null it between
       // the check and the call.
@@ -270,7 +270,7 @@ namespace ELRARIO.Internal.Validation.CSSA
         {
           this.dataManager.GetArrays(data, out properties, out values, this.Data.SendMessage.Parameter, this.byteBuffer, this.useCompression);
         }
-        msgDelegate(cliendID, properties, values);
+        msgDelegate(clientID, properties, values);
       }
     }
 
@@ -278,7 +278,7 @@ namespace ELRARIO.Internal.Validation.CSSA
     /// Serialises the request, waits on the outbound delegate for the response arrays, and decodes
     /// them with the SendRequest return metadata. Returns null when no delegate is set.
     /// </summary>
-    public object SendRequestEventHandler(string cliendID, object data)
+    public object SendRequestEventHandler(string clientID, object data)
     {
       SendRequestDelegate requestDel = this.requestDelegate;
       if (requestDel != null)
@@ -296,7 +296,7 @@ namespace ELRARIO.Internal.Validation.CSSA
         {
           this.dataManager.GetArrays(data, out properties, out values, this.Data.SendRequest.Parameter, this.byteBuffer, this.useCompression);
         }
-        requestDel(cliendID, properties, values, out outProperties, out outValues);
+        requestDel(clientID, properties, values, out outProperties, out outValues);
         if (this.dataConversionType == ELRARIODataConversionType.Managed)
         {
           return this.dataManager.GetObject(outProperties, outValues, this.Data.SendRequest.ReturnValue, this.memStream, this.useCompression);

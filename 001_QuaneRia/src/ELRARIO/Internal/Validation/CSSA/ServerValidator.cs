@@ -63,7 +63,7 @@ namespace ELRARIO.Internal.Validation.CSSA
             return elrarioServer;
         }
 
-        internal void IntializeEvents(Object server, ServerEventInfo eventsInfo, ServerValidationStorage storage)
+        internal void InitializeEvents(Object server, ServerEventInfo eventsInfo, ServerValidationStorage storage)
         {
             // The send-message handler is bound straight to the storage instance, so the event's
             // delegate type must match SendMessageEventHandler's signature.

@@ -47,9 +47,9 @@ namespace ELRARIO.Internal.Validation.Common
                         // occurrence anywhere on the class is reported as a duplicate.
                         if (elrarioEvent != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         elrarioEvent = atribute as ELRARIOEvent;
                         info = eventInfo;
@@ -59,9 +59,9 @@ namespace ELRARIO.Internal.Validation.Common
 
             if (elrarioEvent == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
         }
 
@@ -86,9 +86,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (elrarioEvent != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         elrarioEvent = atribute as ELRARIOEvent;
                         info = eventInfo;
@@ -99,9 +99,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (elrarioNewConsumer != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIONewConsumerEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIONewConsumerEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         elrarioNewConsumer = atribute as ELRARIONewConsumerEvent;
                         infoNewConsumer = eventInfo;
@@ -112,9 +112,9 @@ namespace ELRARIO.Internal.Validation.Common
             // Only ELRARIOEvent is mandatory here. A missing new consumer event is allowed.
             if (elrarioEvent == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
         }
 
@@ -137,9 +137,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOConnected != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerClientConnectedEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerClientConnectedEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOConnected = atribute as ELRARIOServerClientConnectedEvent;
                         eventsInfo.ELRARIOConnectedInfo = member;
@@ -148,9 +148,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIODisconnected != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerClientDisconnectedEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerClientDisconnectedEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIODisconnected = atribute as ELRARIOServerClientDisconnectedEvent;
                         eventsInfo.ELRARIODisconnectedInfo = member;
@@ -159,9 +159,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOMessage != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerMessageEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerMessageEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOMessage = atribute as ELRARIOServerMessageEvent;
                         eventsInfo.ELRARIOMessageInfo = member;
@@ -170,9 +170,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIORequest != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerRequestEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerRequestEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIORequest = atribute as ELRARIOServerRequestEvent;
                         eventsInfo.ELRARIORequestInfo = member;
@@ -181,9 +181,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOSendMessage != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerSendMessageEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerSendMessageEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOSendMessage = atribute as ELRARIOServerSendMessageEvent;
                         eventsInfo.ELRARIOSendMessageInfo = member;
@@ -192,9 +192,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOSendRequest != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerSendRequestEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerSendRequestEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOSendRequest = atribute as ELRARIOServerSendRequestEvent;
                         eventsInfo.ELRARIOSendRequestInfo = member;
@@ -203,9 +203,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOAuthentication != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerAuthenticateEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerAuthenticateEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
 
                         eventsInfo.ELRARIOAuthentication = atribute as ELRARIOServerAuthenticateEvent;
@@ -215,9 +215,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOMetaData != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerMetaDataEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOServerMetaDataEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
 
                         eventsInfo.ELRARIOMetaData = atribute as ELRARIOServerMetaDataEvent;
@@ -228,30 +228,30 @@ namespace ELRARIO.Internal.Validation.Common
 
             if (eventsInfo.ELRARIOConnected == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerClientConnectedEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerClientConnectedEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIODisconnected == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerClientDisconnectedEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerClientDisconnectedEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIOMessage == null && eventsInfo.ELRARIORequest == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOServerMessageEvent\" nor \"ELRARIOServerRequestEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOServerMessageEvent\" nor \"ELRARIOServerRequestEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIOSendMessage == null && eventsInfo.ELRARIOSendRequestInfo == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have nighter  \"ELRARIOServerSendMessageEvent\" nor \"ELRARIOServerSendRequestEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have nighter  \"ELRARIOServerSendMessageEvent\" nor \"ELRARIOServerSendRequestEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             // In non-authenticating modes the authentication event is optional. If it is declared,
@@ -261,9 +261,9 @@ namespace ELRARIO.Internal.Validation.Common
                 if (modeType == ELRARIOModeType.NonSecureAuthentication ||
                     modeType == ELRARIOModeType.SecureAuthentication)
                 {
-                    string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerAuthenticateEvent\" attribute defined.";
-                    logger.Get().Fatal(exeptionMessage);
-                    throw new ELRARIOValidateException(exeptionMessage);
+                    string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOServerAuthenticateEvent\" attribute defined.";
+                    logger.Get().Fatal(exceptionMessage);
+                    throw new ELRARIOValidateException(exceptionMessage);
                 }
             }
         }
@@ -286,9 +286,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOConnected != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientConnectionEstablishedEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientConnectionEstablishedEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOConnected = atribute as ELRARIOClientConnectionEstablishedEvent;
                         eventsInfo.ELRARIOConnectedInfo = member;
@@ -297,9 +297,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIODisconnected != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientConnectionLostEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientConnectionLostEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIODisconnected = atribute as ELRARIOClientConnectionLostEvent;
                         eventsInfo.ELRARIODisconnectedInfo = member;
@@ -308,9 +308,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOMessage != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientMessageEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientMessageEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOMessage = atribute as ELRARIOClientMessageEvent;
                         eventsInfo.ELRARIOMessageInfo = member;
@@ -319,9 +319,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIORequest != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientRequestEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientRequestEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIORequest = atribute as ELRARIOClientRequestEvent;
                         eventsInfo.ELRARIORequestInfo = member;
@@ -330,9 +330,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOSendMessage != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientSendMessageEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientSendMessageEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOSendMessage = atribute as ELRARIOClientSendMessageEvent;
                         eventsInfo.ELRARIOSendMessageInfo = member;
@@ -341,9 +341,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOSendRequest != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientSendRequestEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientSendRequestEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOSendRequest = atribute as ELRARIOClientSendRequestEvent;
                         eventsInfo.ELRARIOSendRequestInfo = member;
@@ -352,9 +352,9 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         if (eventsInfo.ELRARIOAuthentication != null)
                         {
-                            string exeptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientAuthenticatedEvent\" attribute.";
-                            logger.Get().Fatal(exeptionMessage);
-                            throw new ELRARIOValidateException(exeptionMessage);
+                            string exceptionMessage = "The class \"" + type.FullName + "\" have more then one \"ELRARIOClientAuthenticatedEvent\" attribute.";
+                            logger.Get().Fatal(exceptionMessage);
+                            throw new ELRARIOValidateException(exceptionMessage);
                         }
                         eventsInfo.ELRARIOAuthentication = atribute as ELRARIOClientAuthenticatedEvent;
                         eventsInfo.ELRARIOAuthenticationInfo = member;
@@ -364,30 +364,30 @@ namespace ELRARIO.Internal.Validation.Common
 
             if (eventsInfo.ELRARIOConnected == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientConnectionEstablished\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientConnectionEstablished\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIODisconnected == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientConnectionLost\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientConnectionLost\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIOMessage == null && eventsInfo.ELRARIORequest == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOClientMessageEvent\" nor \"ELRARIOClientRequestEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOClientMessageEvent\" nor \"ELRARIOClientRequestEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIOSendMessage == null && eventsInfo.ELRARIOSendRequestInfo == null)
             {
-                string exeptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOClientSendMessageEvent\" nor \"ELRARIOClientSendRequestEvent\" attribute defined.";
-                logger.Get().Fatal(exeptionMessage);
-                throw new ELRARIOValidateException(exeptionMessage);
+                string exceptionMessage = "The class \"" + type.FullName + "\" have nighter \"ELRARIOClientSendMessageEvent\" nor \"ELRARIOClientSendRequestEvent\" attribute defined.";
+                logger.Get().Fatal(exceptionMessage);
+                throw new ELRARIOValidateException(exceptionMessage);
             }
 
             if (eventsInfo.ELRARIOAuthentication == null)
@@ -395,9 +395,9 @@ namespace ELRARIO.Internal.Validation.Common
                 if (modeType == ELRARIOModeType.NonSecureAuthentication ||
                    modeType == ELRARIOModeType.SecureAuthentication)
                 {
-                    string exeptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientAuthenticatedEvent\" attribute defined.";
-                    logger.Get().Fatal(exeptionMessage);
-                    throw new ELRARIOValidateException(exeptionMessage);
+                    string exceptionMessage = "The class \"" + type.FullName + "\" have no \"ELRARIOClientAuthenticatedEvent\" attribute defined.";
+                    logger.Get().Fatal(exceptionMessage);
+                    throw new ELRARIOValidateException(exceptionMessage);
                 }
             }
         }
@@ -520,8 +520,8 @@ namespace ELRARIO.Internal.Validation.Common
 
             DataStorage returnParam = null;
             DataStorage inParam = null;
-            int stringParamPossition = -1;
-            int inParamPossition = -1;
+            int stringParamPosition = -1;
+            int inParamPosition = -1;
 
             // Handlers that return nothing must be declared void. A stray return type is rejected,
             // not ignored.
@@ -547,7 +547,7 @@ namespace ELRARIO.Internal.Validation.Common
 
             if (hasReturnValue && method.ReturnType != typeof(void))
             {
-                returnParam = ValidateParametar(method.ReturnType);
+                returnParam = ValidateParameter(method.ReturnType);
             }
 
             // The expected count follows from the flags. A server request handler (data, return
@@ -591,7 +591,7 @@ namespace ELRARIO.Internal.Validation.Common
                     {
                         // The client ID slot can be filled once. Two string parameters fail here
                         // rather than one of them being taken as the data parameter.
-                        if (stringParamPossition >= 0)
+                        if (stringParamPosition >= 0)
                         {
                             string exceptionMessage = "In class \"" + fullName +
                                           "\" the event \"" + eventInfo.Name + "\" must have only one string parameter.";
@@ -599,7 +599,7 @@ namespace ELRARIO.Internal.Validation.Common
                             logger.Get().Fatal(exceptionMessage);
                             throw new ELRARIOValidateException(exceptionMessage);
                         }
-                        stringParamPossition = parameters[i].Position;
+                        stringParamPosition = parameters[i].Position;
                     }
                     else
                     {
@@ -614,8 +614,8 @@ namespace ELRARIO.Internal.Validation.Common
                 else if (hasParameter)
                 {
                     // Only one non-string parameter may carry data. Its type must pass the ELRARIOData
-                    // checks in ValidateParametar.
-                    if (inParamPossition >= 0)
+                    // checks in ValidateParameter.
+                    if (inParamPosition >= 0)
                     {
                         string exceptionMessage = "In class \"" + fullName +
                                           "\" the event \"" + eventInfo.Name + "\" must have only one parameter with ELRARIOData atribute.";
@@ -623,8 +623,8 @@ namespace ELRARIO.Internal.Validation.Common
                         logger.Get().Fatal(exceptionMessage);
                         throw new ELRARIOValidateException(exceptionMessage);
                     }
-                    inParam = ValidateParametar(parameters[i].ParameterType);
-                    inParamPossition = parameters[i].Position;
+                    inParam = ValidateParameter(parameters[i].ParameterType);
+                    inParamPosition = parameters[i].Position;
                 }
                 else
                 {
@@ -641,7 +641,7 @@ namespace ELRARIO.Internal.Validation.Common
                 // The client ID must come before the data parameter. (MyData d, string id) gives a
                 // string position of 1 against a data position of 0 and is rejected. When there is
                 // no data parameter, the data position stays -1 and this check is skipped.
-                if (hasParameter && stringParamPossition > inParamPossition)
+                if (hasParameter && stringParamPosition > inParamPosition)
                 {
                     string exceptionMessage = "In class \"" + fullName +
                                           "\" the event \"" + eventInfo.Name + "\" string parameter must be befor the parameter with ELRARIODataAttribute.";
@@ -819,9 +819,9 @@ namespace ELRARIO.Internal.Validation.Common
         /// one ELRARIOData attribute, and must expose at least one public property or field tagged
         /// ELRARIOProperty, each of a supported type.
         /// </summary>
-        private DataStorage ValidateParametar(Type parameter)
+        private DataStorage ValidateParameter(Type parameter)
         {
-            ELRARIOData dataAtribute = null;
+            ELRARIOData dataAttribute = null;
             
             if (!parameter.IsPublic && !parameter.IsNestedPublic)
             {
@@ -832,24 +832,24 @@ namespace ELRARIO.Internal.Validation.Common
 
             #region Check for ElrarioData attribute
 
-            Attribute[] classAtributes = Attribute.GetCustomAttributes(parameter);
-            foreach (Attribute classAtribute in classAtributes)
+            Attribute[] classAttributes = Attribute.GetCustomAttributes(parameter);
+            foreach (Attribute classAttribute in classAttributes)
             {
-                if (classAtribute is ELRARIOData)
+                if (classAttribute is ELRARIOData)
                 {
                     // A second ELRARIOData on the same type is rejected rather than one of them
                     // silently winning.
-                    if (dataAtribute != null)
+                    if (dataAttribute != null)
                     {
                         string exceptionMessage = "The class \"" + parameter.FullName + "\" have more then one definitions for \"ELRARIOData\" attribute.";
                         logger.Get().Fatal(exceptionMessage);
                         throw new ELRARIOValidateException(exceptionMessage);
                     }
-                    dataAtribute = classAtribute as ELRARIOData;
+                    dataAttribute = classAttribute as ELRARIOData;
                 }
             }
 
-            if (dataAtribute == null)
+            if (dataAttribute == null)
             {
                 string exceptionMessage = "The class \"" + parameter.FullName + "\" does not have the \"ELRARIOData\" attribute.";
                 logger.Get().Fatal(exceptionMessage);

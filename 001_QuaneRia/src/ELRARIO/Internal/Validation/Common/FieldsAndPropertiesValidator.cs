@@ -531,7 +531,7 @@ namespace ELRARIO.Internal.Validation.Common
         /// A decrypt key is only required in Secure and SecureAuthentication modes. Every other
         /// mode returns an empty string without checking for conflicting sources.
         /// </summary>
-        internal string ValidateDecryptKey(string fullName, ELRARIOServer server, ELRARIOServerDecriptKey decriptKey, string decriptKeyValue, ELRARIOModeType modeType)
+        internal string ValidateDecryptKey(string fullName, ELRARIOServer server, ELRARIOServerDecriptKey decryptKey, string decryptKeyValue, ELRARIOModeType modeType)
         {
             if (modeType != ELRARIOModeType.Secure && modeType != ELRARIOModeType.SecureAuthentication)
             {
@@ -539,7 +539,7 @@ namespace ELRARIO.Internal.Validation.Common
             }
 
             // In secure modes the key must come from exactly one source, as with the service name.
-            if (!string.IsNullOrEmpty(server.ELRARIOServerDecryptKey) && decriptKey != null)
+            if (!string.IsNullOrEmpty(server.ELRARIOServerDecryptKey) && decryptKey != null)
             {
                 string message = "The class \"" + fullName + "\" have \"ELRARIOServerDecriptKey\" attribute and \"" + fullName + ".ELRARIOServerDecriptKey\" both defined.";
 
@@ -547,9 +547,9 @@ namespace ELRARIO.Internal.Validation.Common
                 throw new ELRARIOValidateException(message);
             }
 
-            if (decriptKey != null)
+            if (decryptKey != null)
             {
-                if (string.IsNullOrEmpty(decriptKeyValue))
+                if (string.IsNullOrEmpty(decryptKeyValue))
                 {
                     string message = "The class \"" + fullName + "\" have \"ELRARIOServerDecriptKey\" attribute defined but it's value is not set.";
 
@@ -557,7 +557,7 @@ namespace ELRARIO.Internal.Validation.Common
                     throw new ELRARIOValidateException(message);
                 }
 
-                return decriptKeyValue;
+                return decryptKeyValue;
             }
             else
             {

@@ -48,7 +48,7 @@ namespace ELRARIO.Internal.Validation.SOA
             return assignedProvider;
         }
 
-        internal void IntializeEvents(object provider, EventInfo eventInfo, ProviderValidationStorage storage)
+        internal void InitializeEvents(object provider, EventInfo eventInfo, ProviderValidationStorage storage)
         {
             Type type = eventInfo.EventHandlerType;
             MethodInfo invokeMethodInfo = typeof(ProviderValidationStorage).GetMethod("EventHandler", BindingFlags.Instance | BindingFlags.Public);

@@ -21,9 +21,9 @@ namespace QuaneRia.MD2.Session.Impl
         private ClientSession clientSession;
         private string clientIdentifierHash;
         private string clientPasswordHash;
-        private string clientAsymKeyEncripted;
+        private string clientAsymKeyEncrypted;
         /// <summary>
-        /// This stays null until setAsymetricKey is called, and Prepare and Process receive
+        /// This stays null until setAsymmetricKey is called, and Prepare and Process receive
         /// whatever value it holds at that time.
         /// </summary>
         private AsymmetricKeyParameter clientAsymKey;
@@ -46,11 +46,11 @@ namespace QuaneRia.MD2.Session.Impl
          * to the listener and the transited message removed form the callback table.
          */
         public ClientSecureSessionImpl(string uri, long uniqueId, string serviceName, ClientSecureSessionListener listener, long syncTimeout, long cleanupTimeout,
-                             string clientIdentifierHash, string clientPasswordHash, string clientAsymKeyEncripted, string hostKey)
+                             string clientIdentifierHash, string clientPasswordHash, string clientAsymKeyEncrypted, string hostKey)
         {
             this.clientIdentifierHash = clientIdentifierHash;
             this.clientPasswordHash = clientPasswordHash;
-            this.clientAsymKeyEncripted = clientAsymKeyEncripted;
+            this.clientAsymKeyEncrypted = clientAsymKeyEncrypted;
             this.hostKey = SecurityManager.GetPublicKey(hostKey);
             this.listener = listener;
 
@@ -72,11 +72,11 @@ namespace QuaneRia.MD2.Session.Impl
             * <CODE>Session</CODE> established and lost.
             */
         public ClientSecureSessionImpl(string uri, string serviceName, ClientSecureSessionListener listener,
-            string clientIdentifierHash, string clientPasswordHash, string clientAsymKeyEncripted, string hostKey)
+            string clientIdentifierHash, string clientPasswordHash, string clientAsymKeyEncrypted, string hostKey)
         {
             this.clientIdentifierHash = clientIdentifierHash;
             this.clientPasswordHash = clientPasswordHash;
-            this.clientAsymKeyEncripted = clientAsymKeyEncripted;
+            this.clientAsymKeyEncrypted = clientAsymKeyEncrypted;
             this.hostKey = SecurityManager.GetPublicKey(hostKey);
             this.listener = listener;
 
@@ -93,7 +93,7 @@ namespace QuaneRia.MD2.Session.Impl
             listener.SessionEstablished();
             // The handshake payload is newline-separated fields ending in the hex-encoded
             // symmetric key. The field order has to match what the host parses.
-            string data = clientIdentifierHash + "\n" + clientPasswordHash + "\n" + clientAsymKeyEncripted + "\n" + SecurityManager.HexEncode(symKeyBin);
+            string data = clientIdentifierHash + "\n" + clientPasswordHash + "\n" + clientAsymKeyEncrypted + "\n" + SecurityManager.HexEncode(symKeyBin);
             byte[] dataToBytes = null;
             try
             {
@@ -105,9 +105,9 @@ namespace QuaneRia.MD2.Session.Impl
 
             // The payload is encrypted with the host's public key, so only the host can read the
             // symmetric key.
-            byte[] dataEncripted = SecurityManager.EncryptASK(dataToBytes, this.hostKey);
+            byte[] dataEncrypted = SecurityManager.EncryptASK(dataToBytes, this.hostKey);
             Message message = database.CreateMessage();
-            message.AddValue(RecordValue.Create(recordHandshake, Value.Create(ArrayDelta.CreateImage(dataEncripted.Length, Value.CreateI8ArrFromU8(dataEncripted))), true));
+            message.AddValue(RecordValue.Create(recordHandshake, Value.Create(ArrayDelta.CreateImage(dataEncrypted.Length, Value.CreateI8ArrFromU8(dataEncrypted))), true));
             // The handshake reply is handled by ClientSecureSessionResponse, which is given the
             // symmetric key and this session.
             clientSession.SendAsyncRequest(message, new ClientSecureSessionResponse(recordHandshake, symKey, listener, this));
@@ -234,7 +234,7 @@ namespace QuaneRia.MD2.Session.Impl
             return clientSession.UpdateDatabase(source);
         }
 
-        public void setAsymetricKey(AsymmetricKeyParameter clientAsymKey)
+        public void setAsymmetricKey(AsymmetricKeyParameter clientAsymKey)
         {
             this.clientAsymKey = clientAsymKey;
         }

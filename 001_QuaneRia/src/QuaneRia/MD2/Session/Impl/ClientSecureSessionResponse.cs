@@ -44,10 +44,10 @@ namespace QuaneRia.MD2.Session.Impl
 				RecordValue recVal = (RecordValue)SecureSessionBaseImpl.GetValueByRecord(resultMsg.GetMsg(), recordHandshake);
 				encryptedData = recVal.Value.ArrayDelta.Value.ArrI8AsU8;
 
-				System.Text.UTF8Encoding utenc = new System.Text.UTF8Encoding();
+				System.Text.UTF8Encoding utf8 = new System.Text.UTF8Encoding();
 				// A rejection is sent in plain text, so it is compared before any attempt to
 				// decrypt.
-				if(utenc.GetString(encryptedData).Equals(SecureSessionBaseImpl.unsuccessfullAuthetication))
+				if(utf8.GetString(encryptedData).Equals(SecureSessionBaseImpl.unsuccessfulAuthentication))
 				{
 					listener.SecureSessionHandshakeDone(null, new ErrorMessageImpl(SessionError.AuthenticationFailed, "Authentication Failed"));
 					return;
@@ -55,53 +55,53 @@ namespace QuaneRia.MD2.Session.Impl
 
 				//aes decription with given sym. Key from host
 				byte[] cleartext = SecurityManager.DecryptSK(encryptedData, symKey);
-				String strDcryptmess = null;
+				String strDecryptedMessage = null;
 				try
 				{
-					strDcryptmess = System.Text.Encoding.UTF8.GetString(cleartext);
+					strDecryptedMessage = System.Text.Encoding.UTF8.GetString(cleartext);
 				}
 				catch(Exception)
 				{
 				}
 
-				// use "\n" to seperate challange, key and blom
+				// use "\n" to seperate challenge, key and meta
 				const string delimStr = "\n";
 				char [] delimiter = delimStr.ToCharArray();
 				// A null string here means UTF-8 decoding threw; this is reported as an
 				// authentication failure.
-				if(strDcryptmess == null)
+				if(strDecryptedMessage == null)
 				{
 					listener.SecureSessionHandshakeDone(null, new ErrorMessageImpl(SessionError.AuthenticationFailed, "Authentication Failed"));
 					return;
 				}
-				// The expected layout is: challenge, key, then hex-encoded blom, one per line.
+				// The expected layout is: challenge, key, then hex-encoded meta, one per line.
 				// Fewer than three parts is rejected below.
-				string[] info = strDcryptmess.Split(delimiter);
+				string[] info = strDecryptedMessage.Split(delimiter);
 
-				string challange = info[0];
-				//if the initial challange is not the same as response or the response is incomplete -> deauthentificate
-				if(info.Length < 3 || challange.CompareTo(SecureSessionBaseImpl.successfullAuthetication) != 0)
+				string challenge = info[0];
+				//if the initial challenge is not the same as response or the response is incomplete -> deauthentificate
+				if(info.Length < 3 || challenge.CompareTo(SecureSessionBaseImpl.successfulAuthentication) != 0)
 				{
 					listener.SecureSessionHandshakeDone(null, new ErrorMessageImpl(SessionError.AuthenticationFailed, "Authentication Failed"));
 					return;
 				}
 
 				//get asymmetric key
-				session.setAsymetricKey(SecurityManager.GetPrivateKey(info[1]));
+				session.setAsymmetricKey(SecurityManager.GetPrivateKey(info[1]));
 
-				//get blom
-				string blom = null;
+				//get meta
+				string meta = null;
 				try
 				{
-					// A bad hex or UTF-8 blom leaves blom null, yet the handshake is still
+					// A bad hex or UTF-8 meta leaves meta null, yet the handshake is still
 					// reported as done with no error.
-					blom = System.Text.Encoding.UTF8.GetString(SecurityManager.HexDecode(info[2]));
+					meta = System.Text.Encoding.UTF8.GetString(SecurityManager.HexDecode(info[2]));
 				}
 				catch(Exception)
 				{
 				}
 
-				listener.SecureSessionHandshakeDone(blom, null);
+				listener.SecureSessionHandshakeDone(meta, null);
 			}
 			else
 			{

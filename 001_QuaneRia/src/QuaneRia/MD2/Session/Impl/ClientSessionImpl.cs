@@ -117,17 +117,17 @@ namespace QuaneRia.MD2.Session.Impl
 
         public void TransportLost()
         {
-            Dictionary<long, SessionResponseHolderImpl> callbacksNEW;
+            Dictionary<long, SessionResponseHolderImpl> lostCallbacks;
             callbackMonitor.Enter();
             try {
                 // The table is swapped under the lock and the holders are failed outside it, so
                 // callbacks never run while the lock is held.
-                callbacksNEW = callbacks;
+                lostCallbacks = callbacks;
                 callbacks = new Dictionary<long, SessionResponseHolderImpl>();
             } finally {
                 callbackMonitor.Exit();
             }
-            foreach (SessionResponseHolderImpl responseHolder in callbacksNEW.Values) {
+            foreach (SessionResponseHolderImpl responseHolder in lostCallbacks.Values) {
                 delayQueue.Remove(responseHolder);
                 responseHolder.SendResponse(new ResponseMessageImpl(new ErrorMessageImpl(SessionError.HostWentAway, "Host/Connection not available.")));
             }                

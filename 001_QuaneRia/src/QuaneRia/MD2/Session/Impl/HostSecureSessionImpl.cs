@@ -142,7 +142,7 @@ namespace QuaneRia.MD2.Session.Impl
                 string clientEncryptedSecKey = payloadStrSplitted[2];
                 string clientEncryptedSymKey = payloadStrSplitted[3];
 
-                string response = SecureSessionBaseImpl.successfullAuthetication;
+                string response = SecureSessionBaseImpl.successfulAuthentication;
                 bool checkResult = this.provider.CheckCredential(clientUsername, clientPassword, sessionId);
 
                 if (!checkResult)
@@ -278,17 +278,17 @@ namespace QuaneRia.MD2.Session.Impl
 
         private void handleAuthenticationFailed(SessionRequest sessionRequest, SessionId sessionId)
         {
-            string response = unsuccessfullAuthetication;
-            byte[] responeBytes = null;
+            string response = unsuccessfulAuthentication;
+            byte[] responseBytes = null;
             try
             {
-                responeBytes = System.Text.Encoding.UTF8.GetBytes(response);
+                responseBytes = System.Text.Encoding.UTF8.GetBytes(response);
             }
             catch (System.Exception)
             {
             }
             OTS.Message responseOTSMessage = this.database.CreateMessage();
-            responseOTSMessage.AddValue(OTS.RecordValue.Create(this.recordHandshake, OTS.Value.Create(OTS.ArrayDelta.CreateImage(responeBytes.Length, OTS.Value.CreateI8ArrFromU8(responeBytes))), true));
+            responseOTSMessage.AddValue(OTS.RecordValue.Create(this.recordHandshake, OTS.Value.Create(OTS.ArrayDelta.CreateImage(responseBytes.Length, OTS.Value.CreateI8ArrFromU8(responseBytes))), true));
 
             sessionRequest.SendAsyncResponse(responseOTSMessage);
             this.listener.SecureSessionHandshakeDone(sessionId, null, new ErrorMessageImpl(SessionError.AuthenticationFailed, "Authentication Failed"));

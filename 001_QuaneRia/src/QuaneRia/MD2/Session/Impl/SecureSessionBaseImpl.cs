@@ -10,13 +10,13 @@ namespace QuaneRia.MD2.Session.Impl
 
     internal abstract class SecureSessionBaseImpl
     {
-        public static readonly string successfullAuthetication = "SUCCESS";
-        public static readonly string unsuccessfullAuthetication = "FAILED";
+        public static readonly string successfulAuthentication = "SUCCESS";
+        public static readonly string unsuccessfulAuthentication = "FAILED";
 
         protected string recordHandshakePayloadName = "Handshake.Payload";
         protected long recordHandshakePayloadId = 1;
-        protected string recordEncriptedPayloadName = "Encrypted.Payload";
-        protected long recordEncriptedPaylodId = 2;
+        protected string recordEncryptedPayloadName = "Encrypted.Payload";
+        protected long recordEncryptedPayloadId = 2;
         protected string recordSignPayloadName = "Sign.Payload";
         protected long recordSignPayloadId = 3;
         protected string recordSignName = "Sign";
@@ -43,10 +43,10 @@ namespace QuaneRia.MD2.Session.Impl
             OTS.Record recordHandshakePayload = ret.CreateRecord(this.recordHandshakePayloadId, this.recordHandshakePayloadName, this.recordHandshakePayloadName, OTS.RecordType.I8);
             ret.AddRecord(recordHandshakePayload);
 
-            this.recordEncriptedPaylodId = DatabaseUtilities.GenRecordId(this.recordEncriptedPaylodId, ret);
-            this.recordEncriptedPayloadName = DatabaseUtilities.GenRecordName(this.recordEncriptedPayloadName, ret);
-            OTS.Record recordEncriptedPaylod = ret.CreateRecord(this.recordEncriptedPaylodId, this.recordEncriptedPayloadName, this.recordEncriptedPayloadName, OTS.RecordType.I8);
-            ret.AddRecord(recordEncriptedPaylod);
+            this.recordEncryptedPayloadId = DatabaseUtilities.GenRecordId(this.recordEncryptedPayloadId, ret);
+            this.recordEncryptedPayloadName = DatabaseUtilities.GenRecordName(this.recordEncryptedPayloadName, ret);
+            OTS.Record recordEncryptedPayload = ret.CreateRecord(this.recordEncryptedPayloadId, this.recordEncryptedPayloadName, this.recordEncryptedPayloadName, OTS.RecordType.I8);
+            ret.AddRecord(recordEncryptedPayload);
 
             this.recordSignPayloadId = DatabaseUtilities.GenRecordId(this.recordSignPayloadId, ret);
             this.recordSignPayloadName = DatabaseUtilities.GenRecordName(this.recordSignPayloadName, ret);
@@ -64,7 +64,7 @@ namespace QuaneRia.MD2.Session.Impl
 
             this.database = createdDatabase;
             this.recordHandshake = createdDatabase.GetRecord(this.recordHandshakePayloadName);
-            this.recordEncryptedPayload = createdDatabase.GetRecord(this.recordEncriptedPayloadName);
+            this.recordEncryptedPayload = createdDatabase.GetRecord(this.recordEncryptedPayloadName);
             this.recordSignPayload = createdDatabase.GetRecord(this.recordSignPayloadName);
             this.recordSign = createdDatabase.GetRecord(this.recordSignName);
 
@@ -262,10 +262,10 @@ namespace QuaneRia.MD2.Session.Impl
                 byte[] payload = Serialize(message);
                 byte[] encryptedPayload = SecurityManager.EncryptSK(payload, secretKey);
 
-                OTS.Message encrytedMessageHolder = this.database.CreateMessage();
-                encrytedMessageHolder.AddValue(OTS.RecordValue.Create(this.recordEncryptedPayload, OTS.Value.Create(OTS.ArrayDelta.CreateImage(encryptedPayload.Length, OTS.Value.CreateI8ArrFromU8(encryptedPayload))), true));
+                OTS.Message encryptedMessageHolder = this.database.CreateMessage();
+                encryptedMessageHolder.AddValue(OTS.RecordValue.Create(this.recordEncryptedPayload, OTS.Value.Create(OTS.ArrayDelta.CreateImage(encryptedPayload.Length, OTS.Value.CreateI8ArrFromU8(encryptedPayload))), true));
 
-                message = encrytedMessageHolder;
+                message = encryptedMessageHolder;
             }
 
             return message;
@@ -273,10 +273,10 @@ namespace QuaneRia.MD2.Session.Impl
 
         public static object GetValueByRecord(OTS.Message message, OTS.Record record)
         {
-            System.Collections.Generic.IEnumerator<OTS.RecordValue> itCoverage = message.GetEnumerator();
-            while (itCoverage.MoveNext())
+            System.Collections.Generic.IEnumerator<OTS.RecordValue> records = message.GetEnumerator();
+            while (records.MoveNext())
             {
-                OTS.RecordValue recordIt = itCoverage.Current;
+                OTS.RecordValue recordIt = records.Current;
                 if (record.Index == recordIt.Record.Index)
                 {
                     return recordIt;

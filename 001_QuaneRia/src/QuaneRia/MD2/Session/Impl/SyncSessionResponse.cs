@@ -11,13 +11,13 @@ namespace QuaneRia.MD2.Session.Impl
 	{
 		private readonly MHMonitor local_monitor;
 
-		private readonly AtomicBoolean sucsess;
+		private readonly AtomicBoolean success;
 
 		private readonly MessageWraperImpl result;
-		public SyncSessionResponse(MHMonitor local_monitor, AtomicBoolean sucsess, MessageWraperImpl result)
+		public SyncSessionResponse(MHMonitor local_monitor, AtomicBoolean success, MessageWraperImpl result)
 		{
 			this.local_monitor = local_monitor;
-			this.sucsess = sucsess;
+			this.success = success;
 			this.result = result;
 		}
 
@@ -28,7 +28,7 @@ namespace QuaneRia.MD2.Session.Impl
 			{
 				// The flag and the result are both set before Pulse and under the same monitor, so
 				// a woken waiter sees them together.
-				sucsess.Value = true;
+				success.Value = true;
 				result.SetResponseMessage(resultMsg);
 				local_monitor.Pulse();
 			}
