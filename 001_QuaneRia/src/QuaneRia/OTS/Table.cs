@@ -44,7 +44,7 @@ namespace QuaneRia.OTS
 		{
 			get
 			{
-				return (long)MH_Table_getDatabaseIndex(this);
+				return MH_Table_getDatabaseIndex(this);
 			}
 		}
 
@@ -130,14 +130,12 @@ namespace QuaneRia.OTS
 		{
 			// Although the summary says 0 when not found, a null record returns -1 without calling
 			// native; otherwise the native result is passed through unchanged.
-			Record myRecord = (Record)record;
-
-			if (myRecord == null)
+			if (record == null)
 			{
 				return -1;
 			}
 
-			return MH_Table_indexByRecord(NativeHandle, myRecord.NativeHandle);
+			return MH_Table_indexByRecord(NativeHandle, record.NativeHandle);
 		}
 
 		/// <summary>

@@ -1478,10 +1478,9 @@ namespace QuaneRia.OTS
           case RecordType.U32:
             foreach (var item in this.ArrayDelta.Value.ArrU32)
             {
-              uint tmp = (uint)item;
               if (sb.Length > 1)
                 sb.Append(',');
-              sb.Append(tmp.ToString(InvariantNumericCulture));
+              sb.Append(item.ToString(InvariantNumericCulture));
               if (sb.Length > 1000)
                 { sb.Append("..."); break; }
             }

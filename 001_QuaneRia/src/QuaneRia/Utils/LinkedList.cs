@@ -74,7 +74,7 @@ namespace QuaneRia.Utils
 
 			object removedItem = firstNode.Data;
 
-			if ((object)firstNode == (object)lastNode)
+			if (firstNode == lastNode)
 			{
 				firstNode = lastNode = null;
 			}
@@ -99,14 +99,14 @@ namespace QuaneRia.Utils
 
 			object removedItem = lastNode.Data;
 
-			if ((object)firstNode == (object)lastNode)
+			if (firstNode == lastNode)
 			{
 				firstNode = lastNode = null;
 			}
 			else
 			{
 				LinkedListNode current = firstNode;
-				while ((object)current.Next != (object)lastNode)
+				while (current.Next != lastNode)
 				{
 					current = current.Next;
 				}
@@ -134,11 +134,11 @@ namespace QuaneRia.Utils
 			}
 
 			LinkedListNode current = firstNode;
-			while ((object)current != (object)lastNode)
+			while (current != lastNode)
 			{
 				if (current.Next.Data == data)
 				{
-					if ((object)current.Next == (object)lastNode)
+					if (current.Next == lastNode)
 					{
 						lastNode = current;
 					}

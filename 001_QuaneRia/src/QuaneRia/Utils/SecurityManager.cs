@@ -164,7 +164,7 @@ namespace QuaneRia.Utils
 
 			int resSize = plainData.Length;
 			int resPos = 0;
-            int numOfBlocks = (int)Math.Ceiling((double)plainData.Length / (double)blockSize);
+            int numOfBlocks = (int)Math.Ceiling((double)plainData.Length / blockSize);
 
 			using (MemoryStream outMs = new MemoryStream())
 			{
@@ -202,7 +202,7 @@ namespace QuaneRia.Utils
 
 			int resSize = encData.Length;
 			int resPos = 0;
-            int numOfBlocks = (int)Math.Ceiling((double)encData.Length / (double)blockSize);
+            int numOfBlocks = (int)Math.Ceiling((double)encData.Length / blockSize);
 
 			using (MemoryStream outMs = new MemoryStream())
 			{

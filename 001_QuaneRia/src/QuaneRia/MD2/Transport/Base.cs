@@ -130,8 +130,8 @@ namespace QuaneRia.MD2.Transport
 
             // this is an MD2 that will automatically attempt reconnect with underlying
             // multicast network issues
-            pubMdWithReconnect = new MDWithReconnection((long)maxWaiting);
-            subMdWithReconnect = new MDWithReconnection((long)maxWaiting);
+            pubMdWithReconnect = new MDWithReconnection(maxWaiting);
+            subMdWithReconnect = new MDWithReconnection(maxWaiting);
 
             // now, add the feeds for the underlying network protocols that contiribute
             // to the MD2's health.
@@ -152,7 +152,7 @@ namespace QuaneRia.MD2.Transport
             pubService.Status = Status.Create(State.Live, "The service is Live");
 
             // now add the fdr
-            subFeed = subMdWithReconnect.MD2.AddFeed(subFeedAdapter, (ISubscriptionListener)listener, 500, false);
+            subFeed = subMdWithReconnect.MD2.AddFeed(subFeedAdapter, listener, 500, false);
 
             // This opens the same service name that was just published, so the subscriber side
             // reaches this process's own publisher during the self-test.

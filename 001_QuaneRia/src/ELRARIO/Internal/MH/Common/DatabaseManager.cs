@@ -18,7 +18,7 @@ namespace ELRARIO.Internal.MH.Common
             Record record = null;
 
             //Get the RecordId given our dataType constant and the database.
-            long newRecordId = DatabaseUtilities.GenRecordId((long)1, database);
+            long newRecordId = DatabaseUtilities.GenRecordId(1, database);
             //Create the record with this unique Id, the name, displayName and type (with no value)
             record = database.CreateRecord(newRecordId, PROPERTIES_NAME, PROPERTIES_NAME, RecordType.I8);
             //Add this record to the Database
@@ -27,7 +27,7 @@ namespace ELRARIO.Internal.MH.Common
             table.AddRecord(record, true);
 
             //Get the RecordId given our dataType constant and the database.
-            newRecordId = DatabaseUtilities.GenRecordId((long)2, database);
+            newRecordId = DatabaseUtilities.GenRecordId(2, database);
             //Create the record with this unique Id, the name, displayName and type (with no value)
             record = database.CreateRecord(newRecordId, VALUES_NAME, VALUES_NAME, RecordType.I8);
             //Add this record to the Database
@@ -51,14 +51,14 @@ namespace ELRARIO.Internal.MH.Common
             Record record = null;
 
             //Get the RecordId given our dataType constant and the database.
-            long newRecordId = DatabaseUtilities.GenRecordId((long)1, database);
+            long newRecordId = DatabaseUtilities.GenRecordId(1, database);
             //Create the record with this unique Id, the name, displayName and type (with no value)
             record = database.CreateRecord(newRecordId, PROPERTIES_NAME, PROPERTIES_NAME, RecordType.I8);
             //Add this record to the Database
             database.AddRecord(record);
 
             //Get the RecordId given our dataType constant and the database.
-            newRecordId = DatabaseUtilities.GenRecordId((long)2, database);
+            newRecordId = DatabaseUtilities.GenRecordId(2, database);
             //Create the record with this unique Id, the name, displayName and type (with no value)
             record = database.CreateRecord(newRecordId, VALUES_NAME, VALUES_NAME, RecordType.I8);
             //Add this record to the Database

@@ -34,7 +34,7 @@ namespace ELRARIO.Internal.MH.Publisher
       this.serviceName = name;
       this.serviceUrl = url;
       this.database = DatabaseManager.CreateDatabase();
-      this.service = md.MD2.CreatePublisherService(this.serviceName, this.database, (IPublisherServiceListener) this, ServiceType.MultiSource, false, -1, false);
+      this.service = md.MD2.CreatePublisherService(this.serviceName, this.database, this, ServiceType.MultiSource, false, -1, false);
       this.monitor = mon;
       this.logger = log;
     }
@@ -60,7 +60,7 @@ namespace ELRARIO.Internal.MH.Publisher
         ILog logLevel = this.logger.Get();
         if (logLevel.IsInfoEnabled)
         {
-          logLevel.Info((object) ("Created topic with URL: " + storage.ServiceURL + " ServiceName: " + storage.ServiceName + " Topic: " + storage.EventTopic));
+          logLevel.Info("Created topic with URL: " + storage.ServiceURL + " ServiceName: " + storage.ServiceName + " Topic: " + storage.EventTopic);
         }
       }
       provider.AddProvider(storage, objectRef);
@@ -83,7 +83,7 @@ namespace ELRARIO.Internal.MH.Publisher
           ILog logLevel = this.logger.Get();
           if (logLevel.IsInfoEnabled)
           {
-            logLevel.Info((object) ("Removed topic with URL: " + storage.ServiceURL + " ServiceName: " + storage.ServiceName + " Topic: " + storage.EventTopic));
+            logLevel.Info("Removed topic with URL: " + storage.ServiceURL + " ServiceName: " + storage.ServiceName + " Topic: " + storage.EventTopic);
           }
           this.securities.Remove(storage.EventTopic);
           // When the last topic goes, the service is marked Stale, which mirrors Start in
@@ -130,7 +130,7 @@ namespace ELRARIO.Internal.MH.Publisher
         ILog logLevel = this.logger.Get();
         if (logLevel.IsInfoEnabled)
         {
-          logLevel.Info((object) ("Received subscription for topic with URL: " + this.serviceUrl + " ServiceName: " + this.serviceName + " Topic: " + security.Name));
+          logLevel.Info("Received subscription for topic with URL: " + this.serviceUrl + " ServiceName: " + this.serviceName + " Topic: " + security.Name);
         }
       }
       finally
@@ -158,7 +158,7 @@ namespace ELRARIO.Internal.MH.Publisher
         ILog logLevel = this.logger.Get();
         if (logLevel.IsInfoEnabled)
         {
-          logLevel.Info((object) ("Received unsubscribe for topic with URL: " + this.serviceUrl + " ServiceName: " + this.serviceName + " Topic: " + security.Name));
+          logLevel.Info("Received unsubscribe for topic with URL: " + this.serviceUrl + " ServiceName: " + this.serviceName + " Topic: " + security.Name);
         }
       }
       finally

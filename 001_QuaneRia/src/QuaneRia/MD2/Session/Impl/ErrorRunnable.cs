@@ -17,7 +17,7 @@ namespace QuaneRia.MD2.Session.Impl
 
 		public void run()
 		{
-			sessionResponseHolder.SendResponse(new ResponseMessageImpl((ErrorMessage)new ErrorMessageImpl(SessionError.TimeoutWaitingForResponse, "Timeout hit.")));
+			sessionResponseHolder.SendResponse(new ResponseMessageImpl(new ErrorMessageImpl(SessionError.TimeoutWaitingForResponse, "Timeout hit.")));
 		}
 	}
 }

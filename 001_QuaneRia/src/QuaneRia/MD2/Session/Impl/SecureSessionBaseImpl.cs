@@ -145,7 +145,7 @@ namespace QuaneRia.MD2.Session.Impl
                             clientListener.AsyncSignedSecureRequestArrived(message, secureSessionRequestHolder);
                             break;
                         case CallBackType.ClientSyncRequest:
-                            return (OTS.Message)clientListener.SyncSignedSecureRequestArrived(message);
+                            return clientListener.SyncSignedSecureRequestArrived(message);
                         case CallBackType.HostAsyncMessage:
                             hostListener.AsyncSignedSecureMessageArrived(message, sessionId);
                             break;
@@ -153,7 +153,7 @@ namespace QuaneRia.MD2.Session.Impl
                             hostListener.AsyncSignedSecureRequestArrived(message, sessionId, secureSessionRequestHolder);
                             break;
                         case CallBackType.HostSyncRequest:
-                            return (OTS.Message)hostListener.SyncSignedSecureRequestArrived(message, sessionId);
+                            return hostListener.SyncSignedSecureRequestArrived(message, sessionId);
                         case CallBackType.AsyncResponse:
                             return message;
                         default:
@@ -171,7 +171,7 @@ namespace QuaneRia.MD2.Session.Impl
                             clientListener.AsyncSecureRequestArrived(message, secureSessionRequestHolder);
                             break;
                         case CallBackType.ClientSyncRequest:
-                            return (OTS.Message)clientListener.SyncSecureRequestArrived(message);
+                            return clientListener.SyncSecureRequestArrived(message);
                         case CallBackType.HostAsyncMessage:
                             hostListener.AsyncSecureMessageArrived(message, sessionId);
                             break;
@@ -179,7 +179,7 @@ namespace QuaneRia.MD2.Session.Impl
                             hostListener.AsyncSecureRequestArrived(message, sessionId, secureSessionRequestHolder);
                             break;
                         case CallBackType.HostSyncRequest:
-                            return (OTS.Message)hostListener.SyncSecureRequestArrived(message, sessionId);
+                            return hostListener.SyncSecureRequestArrived(message, sessionId);
                         case CallBackType.AsyncResponse:
                             return message;
                         default:
@@ -198,7 +198,7 @@ namespace QuaneRia.MD2.Session.Impl
                         clientListener.AsyncSignedRequestArrived(message, secureSessionRequestHolder);
                         break;
                     case CallBackType.ClientSyncRequest:
-                        return (OTS.Message)clientListener.SyncSignedRequestArrived(message);
+                        return clientListener.SyncSignedRequestArrived(message);
                     case CallBackType.HostAsyncMessage:
                         hostListener.AsyncSignedMessageArrived(message, sessionId);
                         break;
@@ -206,7 +206,7 @@ namespace QuaneRia.MD2.Session.Impl
                         hostListener.AsyncSignedRequestArrived(message, sessionId, secureSessionRequestHolder);
                         break;
                     case CallBackType.HostSyncRequest:
-                        return (OTS.Message)hostListener.SyncSignedRequestArrived(message, sessionId);
+                        return hostListener.SyncSignedRequestArrived(message, sessionId);
                     case CallBackType.AsyncResponse:
                         return message;
                     default:
@@ -224,7 +224,7 @@ namespace QuaneRia.MD2.Session.Impl
                         clientListener.AsyncRequestArrived(message, secureSessionRequestHolder);
                         break;
                     case CallBackType.ClientSyncRequest:
-                        return (OTS.Message)clientListener.SyncRequestArrived(message);
+                        return clientListener.SyncRequestArrived(message);
                     case CallBackType.HostAsyncMessage:
                         hostListener.AsyncMessageArrived(message, sessionId);
                         break;
@@ -232,7 +232,7 @@ namespace QuaneRia.MD2.Session.Impl
                         hostListener.AsyncRequestArrived(message, sessionId, secureSessionRequestHolder);
                         break;
                     case CallBackType.HostSyncRequest:
-                        return (OTS.Message)hostListener.SyncRequestArrived(message, sessionId);
+                        return hostListener.SyncRequestArrived(message, sessionId);
                     case CallBackType.AsyncResponse:
                         return message;
                     default:
