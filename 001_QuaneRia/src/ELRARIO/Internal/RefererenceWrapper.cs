@@ -8,7 +8,7 @@ namespace ELRARIO.Internal
 	/// </summary>
 	internal class RefererenceWrapper : IEquatable<RefererenceWrapper>
 	{
-		private readonly WeakReference consumerReference;
+		private readonly WeakReference reference;
 		private readonly int hashCode;
 		
 		internal RefererenceWrapper(object provider)
@@ -18,12 +18,12 @@ namespace ELRARIO.Internal
 				throw new ArgumentNullException("provider");
 			}
 			this.hashCode = provider.GetHashCode();
-			this.consumerReference = new WeakReference(provider);
+			this.reference = new WeakReference(provider);
 		}
 
 		public object Reference
 		{
-			get { return this.consumerReference.Target; }
+			get { return this.reference.Target; }
 		}
 
 		public bool Equals(RefererenceWrapper other)
@@ -35,8 +35,8 @@ namespace ELRARIO.Internal
 				return false;
 			}
 
-			object otherTarget = other.consumerReference.Target;
-			object target = this.consumerReference.Target;
+			object otherTarget = other.reference.Target;
+			object target = this.reference.Target;
 
 			// A collected target never equals anything, not even this same wrapper. That lets dead
 			// entries be skipped.
